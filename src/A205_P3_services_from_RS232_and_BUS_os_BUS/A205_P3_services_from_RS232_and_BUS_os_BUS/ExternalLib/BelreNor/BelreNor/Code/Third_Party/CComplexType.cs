@@ -1,0 +1,16 @@
+namespace BelreNor.Code.Types
+{
+    /// <summary>
+    /// Base class that represents enum, union, and struct types.
+    /// </summary>
+    public class CComplexType : CType
+    {
+    }
+
+    /// <summary>
+    /// Represents an enum type.
+    /// </summary>
+    public class CEnum : CComplexType
+    {
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+
+namespace BelreNor
+{
+	public class FeatureMetaScript
+	{
+		public string TargetName { get; set; }
+		public string[] Content { get; set; }
+
+		public FeatureMetaScript( string name, string[] content )
+		{
+			this.TargetName = name;
+			this.Content = (content == null ? new string[0] : content);
+		}
+		public override bool Equals( object obj )
+		{
+			FeatureMetaScript local = obj as FeatureMetaScript;
+			if ( local == null ) return false;
+
+			else if ( local.TargetName != this.TargetName ) return false;
+			else if ( local.Content.Length != this.Content.Length ) return false;
+			else
+			{
+				for ( int i = 0; i < local.Content.Length; i ++ )
+					if ( local.Content[ i ] != this.Content[ i ] )
+						return false;
+				return true;
+			}
+		}
+
+		public override string ToString()
+		{
+			string buffer = string.Empty;
+			foreach ( string line in Content )
+				buffer += line + Environment.NewLine;
+
+			return string.Format( "{0}: {1}", TargetName, buffer );
+		}
+	}
+}
