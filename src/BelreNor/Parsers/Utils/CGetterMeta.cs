@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using BelreNor.Code.Types;
 
 namespace BelreNor.Parsers.Utils
 {
@@ -12,15 +13,15 @@ namespace BelreNor.Parsers.Utils
 		public override Variable Variable
 		{ get { return Function == null ? null : Function.ReturnVariable; } }
 
-		public GetterMeta(string name, string short_name, bool camel_cased, FunctionPrototype function) 
+		public GetterMeta(string name, string short_name, bool camel_cased, Function function) 
 			: base(name, short_name, camel_cased, function, false)
 		{ }
 
-		public GetterMeta(string name, string short_name, bool camel_cased, FunctionPrototype function, bool is_suffixed) 
+		public GetterMeta(string name, string short_name, bool camel_cased, Function function, bool is_suffixed) 
 			: base(name, short_name, camel_cased, function, is_suffixed)
 		{ }
 
-		public static GetterMeta Match(FunctionPrototype function)
+		public static GetterMeta Match(Function function)
 		{ 
 			// Getters have to have no arguments and should return something.
 			if ( !function.AcceptsNoParameters || function.ReturnsVoid)

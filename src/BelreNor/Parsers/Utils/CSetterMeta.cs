@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using BelreNor.Code.Types;
 
 
 namespace BelreNor.Parsers.Utils
@@ -15,14 +16,14 @@ namespace BelreNor.Parsers.Utils
 			{ return Function == null ? null : ( Function.Parameters.Length > 0 ) ? 
 				Function.Parameters[ 0 ].Variable : null; } }
 
-		public SetterMeta(string name, string short_name, bool camel_cased, FunctionPrototype function)
+		public SetterMeta(string name, string short_name, bool camel_cased, Function function)
 			: base(name, short_name, camel_cased, function)
 		{ }
 
-		public SetterMeta(string name, string short_name, bool camel_cased, FunctionPrototype function, bool is_suffixed) 
+		public SetterMeta(string name, string short_name, bool camel_cased, Function function, bool is_suffixed) 
 							: base(name, short_name, camel_cased, function, is_suffixed) { }
 
-		public static SetterMeta Match(FunctionPrototype function)
+		public static SetterMeta Match(Function function)
 		{
 			if ( !function.ReturnsVoid || function.AcceptsNoParameters
 					|| function.Parameters.Length != 1 || function.Parameters[ 0 ].Variable.isVoidType )
