@@ -51,6 +51,7 @@ namespace BelreNor
 		{
 
 			List<FeatureMetaScript> results = new List<FeatureMetaScript>();
+			found_scripts = new List<FeatureMetaScript>( found_scripts );
 
 			for ( int i = 0; i < found_scripts.Count; i ++ )
 			{
@@ -65,7 +66,8 @@ namespace BelreNor
 					List<string> content = new List<string>();
 					content.AddRange( script1.Content );
 					content.AddRange( script2.Content );
-					script2 = new FeatureMetaScript( script1.TargetName, content.ToArray() );
+					found_scripts[ found_scripts.IndexOf( script2, i + 1 ) ] = new FeatureMetaScript( script1.TargetName, content.ToArray() );
+					continue;
 				}
 
 				results.Add( script1 );

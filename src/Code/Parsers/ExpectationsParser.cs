@@ -93,7 +93,7 @@ namespace BelreNor.Parsers
 					while ((index = txt.IndexOf ('"', index)) > -1)
 						indices.Push (index++);
 
-					if (indices.Count > 2)
+					if (indices.Count > 1)
 					{
 						var end_index = indices.Pop ();
 						var begin_index = indices.Pop ();

@@ -344,6 +344,7 @@ namespace BelreNor.Features
 		public List<FeatureMetaScript> MergeCommonTasks(List<FeatureMetaScript> found_scripts)
 		{
 			List<FeatureMetaScript> merged = new List<FeatureMetaScript>();
+			found_scripts = new List<FeatureMetaScript>(found_scripts);
 			for(int x = 0; x < found_scripts.Count; x++)
 			{
 				FeatureMetaScript cur = found_scripts[x];
@@ -353,7 +354,8 @@ namespace BelreNor.Features
 					List<string> append_content = new List<string>();
 					append_content.AddRange(cur.Content);
 					append_content.AddRange(match.Content);
-					match = new FeatureMetaScript(cur.TargetName, append_content.ToArray());
+					found_scripts[found_scripts.IndexOf(match, x + 1)] = new FeatureMetaScript(cur.TargetName, append_content.ToArray());
+					continue;
 				}
 				merged.Add(cur);
 			}
