@@ -1,0 +1,149 @@
+using System.Collections.Generic;
+using System.Linq;
+using BelreNor.Code;
+using BelreNor.Code.Transoformations;
+using BelreNor.Code.Types;
+using BelreNor.Parsers;
+using BelreNor.Parsers.Utils;
+using Xunit;
+
+namespace BelreNor.Tests
+{
+    public class LogicalCTests
+    {
+        const string Header =
+            "#ifndef _MOTOR_H_\n#define _MOTOR_H_\n" +
+            "#include \"types.h\"\n" +
+            "#define MAX_SPEED 100\n" +
+            "typedef unsigned char mode_t;\n" +
+            "extern int motor_count;\n" +
+            "int Speed_get(void);\n" +
+            "void Speed_set(int value);\n" +
+            "void Motor_Start(int power);\n" +
+            "void Motor_SetMode(mode_t mode);\n" +
+            "int Motor_Temperature(void);\n" +
+            "#endif\n";
+
+        static LogicalCFileParser create_parser()
+        {
+            LogicalCFilter.Globber = new FileGlobber();
+            return new LogicalCFileParser(new CFileParser(new OptionParser()), new CParserUtils());
+        }
+
+        static string[] names(IEnumerable<CEntityBase> entities)
+        {
+            return entities.Select(e => e.Name).ToArray();
+        }
+
+        [Fact]
+        public void HeaderIsSortedIntoItsLogicalParts()
+        {
+            LogicalCHeader h = create_parser().ParseHeaderFileContents(Header);
+
+            Assert.Equal(new[] { "types.h" }, h.IncludedHeaderFiles);
+            Assert.Equal(new[] { "mode_t" }, names(h.DeclaredTypes));
+            Assert.Equal(new[] { "MAX_SPEED" }, names(h.DeclaredConstants));
+            Assert.Equal(new[] { "motor_count" }, names(h.ExternedVariables));
+            GetterSetterPair pair = Assert.Single(h.GetterSetterPairs);
+            Assert.Equal("Speed", pair.Name);
+            Assert.Equal(new[] { "Speed_get", "Speed_set" }, names(h.GetterSetterFunctions));
+            Assert.Equal(new[] { "Motor_Start", "Motor_SetMode" }, names(h.Services));
+            Assert.Equal(new[] { "Motor_Temperature" }, names(h.ReturningFunctions));
+        }
+
+        [Fact]
+        public void SourceIsSortedIntoServicesAndReturnersWithTheirBodies()
+        {
+            LogicalCSource s = create_parser().ParseSourceFileContents(
+                "#include \"motor.h\"\nstatic int x;\nint Motor_Temperature(void)\n{\n    return 4;\n}\n" +
+                "void Motor_Start(int power)\n{\n    if (power) { x = power; }\n}\n");
+
+            Assert.Equal(new[] { "motor.h" }, s.IncludedHeaderFiles);
+            FunctionDeclaration service = Assert.Single(s.Services);
+            Assert.Equal("Motor_Start", service.Name);
+            Assert.EndsWith("if (power) { x = power; }\n}", service.RawBody);
+            Assert.Equal(new[] { "Motor_Temperature" }, names(s.ReturningFunctions));
+        }
+
+        [Fact]
+        public void GettersAndSettersOfDifferentPropertiesOrTypesAreNotPaired()
+        {
+            CParserUtils utils = new CParserUtils();
+            List<Function> functions = new List<Function>
+            {
+                new FunctionPrototype("int", "Speed_get"),
+                new FunctionPrototype("void", "Power_set", new[] { new FunctionParameter("int", "value") }),
+                new FunctionPrototype("mode_t", "Mode_get"),
+                new FunctionPrototype("void", "Mode_set", new[] { new FunctionParameter("int", "value") }),
+            };
+
+            Assert.Empty(utils.FindGetterSetterPairs(functions));
+            Assert.Null(GetterSetterPair.CreatePair(GetterMeta.Match(functions[0]), SetterMeta.Match(functions[1])));
+        }
+
+        [Fact]
+        public void IgnoreFilterRemovesMatchesAndEverythingUsingAnIgnoredType()
+        {
+            LogicalCHeader h = create_parser().ParseHeaderFileContents(Header);
+
+            List<CEntityBase> ignored = new LogicalCFilter().ApplyIgnoreFilter(h, new[] { ".typedefs:mode_t", "*_Start", ".vars" });
+
+            Assert.Equal(new[] { "mode_t", "Motor_Start", "motor_count" }, names(ignored));
+            Assert.Empty(h.DeclaredTypes);
+            Assert.Empty(h.ExternedVariables);
+            Assert.Empty(h.Services);
+            Assert.Equal(new[] { "Motor_Temperature", "Speed_get", "Speed_set" }, names(h.AllFunctions));
+        }
+
+        [Fact]
+        public void OnlyFilterKeepsKeyedAndGlobbedEntities()
+        {
+            LogicalCHeader h = create_parser().ParseHeaderFileContents(Header);
+
+            new LogicalCFilter().ApplyOnlyFilter(h, new[] { ".services:Motor_St*", "speed_set" });
+
+            Assert.Equal(new[] { "Motor_Start" }, names(h.Services));
+            Assert.Equal("Speed", Assert.Single(h.GetterSetterPairs).Name);
+            Assert.Empty(h.ReturningFunctions);
+            Assert.Empty(h.DeclaredConstants);
+            Assert.Equal(new[] { "Motor_Start", "Speed_get", "Speed_set" }, names(h.AllFunctions));
+        }
+
+        [Fact]
+        public void AllFiltersApplyIgnoreThenOnly()
+        {
+            LogicalCHeader h = create_parser().ParseHeaderFileContents(Header);
+
+            new LogicalCFilter().ApplyAllFilters(h, new[] { ".getter_setters" }, new[] { ".functions" });
+
+            Assert.Empty(h.GetterSetterPairs);
+            Assert.Empty(h.DeclaredTypes);
+            Assert.Equal(new[] { "Motor_Start", "Motor_SetMode", "Motor_Temperature" }, names(h.AllFunctions));
+        }
+
+        [Fact]
+        public void CodeIsRendered()
+        {
+            CFileParser c_parser = new CFileParser(new OptionParser());
+            CodeRenderer renderer = new CodeRenderer();
+            CodeRenderer.CFileParser = c_parser;
+            ReturnerFunctionPrototype.CodeRenderer = renderer;
+            FunctionPrototype read = c_parser.ParseFunctionPrototypes("extern char *Buffer_Read(int count);")[0];
+            ReturnerFunctionPrototype returner = new ReturnerFunctionPrototype(read);
+
+            Assert.Equal("extern char*    Buffer_Read                    (int count)", renderer.CreateFunctionDeclaration(read, true));
+            Assert.Equal("char*           Buffer_Read                    (int count) { return Buffer_Read_var; }", returner.CreateDeclaration());
+            Assert.Equal("void            Buffer_Read_Returns            (char* value) { Buffer_Read_var = value; }", returner.CreateReturnsFunctionDeclaration());
+            Assert.Equal("int             total", renderer.CreateVariableDeclaration(new Variable("int", "total")));
+
+            List<Variable> vars = new List<Variable> { new Variable("char", "name[]"), new Variable("char", "id[4]") };
+            renderer.TransposeEmptyArrayVariables(vars);
+            Assert.True(vars[0].isPointer && !vars[0].isArray);
+            Assert.True(vars[1].isArray);
+
+            string source = "int a;\nvoid Motor_Start(int power)\n{\n}\n";
+            Assert.Equal("int a;\n" + new string(' ', 27) + "\n \n \n",
+                renderer.RenderLogicalSource(source, create_parser().ParseSourceFileContents(source).Services));
+        }
+    }
+}
