@@ -1868,11 +1868,11 @@ namespace BelreNor.Parsers
 
             List<FunctionPrototype> macro_functions = this.ParseMacroFunctionPrototypes(source_code);
 
-            source_code = this.BlankEntitiesFromSourceCode(macro_functions, source_code);
-
             source_code = this.RemoveAllSingleLineComments(source_code);
             source_code = this.RemoveAllMultilineComments(source_code);
             source_code = this.BlankAllPreProcessorStatements(source_code);
+
+            source_code = this.BlankEntitiesFromSourceCode(macro_functions, source_code);
 
             // not completely defensive... but hey its a function!
             // group 1 = eg 'extern const   int[8]', ' Macro* global[ 4   ]'
