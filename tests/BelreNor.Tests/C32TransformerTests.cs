@@ -15,6 +15,7 @@ namespace BelreNor.Tests
             "main.c:3:2: note: declared here",
             "C:/proj/io.c:7:2: error: boom",
             "io.o:9: undefined reference to 'f'",
+            "C:/proj/io.o: undefined reference to 'g'",
             ":::warning: Optimization level (-O2) ignored due to an invalid license",
             "pic32-gcc.exe: cannot open file",
         };
@@ -26,7 +27,7 @@ namespace BelreNor.Tests
 
             transformer.ParseOutput(Output, false, 1, true);
 
-            Assert.Equal(new[] { "main.c:12:1 expected ';' before '}' token" + Environment.NewLine + "and more detail", "C:/proj/io.c:7:2 boom", "io.o:9:1 undefined reference to 'f'", "pic32-gcc.exe:1:1 cannot open file" },
+            Assert.Equal(new[] { "main.c:12:1 expected ';' before '}' token" + Environment.NewLine + "and more detail", "C:/proj/io.c:7:2 boom", "io.o:9:1 undefined reference to 'f'" + Environment.NewLine + "C:/proj/io.o: undefined reference to 'g'", "pic32-gcc.exe:1:1 cannot open file" },
                 transformer.Errors.Select(t => t.Filename + ":" + t.LineNumber + ":" + t.ColumnNumber + " " + t.Message));
             Assert.Equal(new[] { "unused variable 'x'", "Optimization level (-O2) ignored due to an invalid license" }, transformer.Warnings.Select(t => t.Message));
             Assert.Equal("declared here", Assert.Single(transformer.Messages).Message);

@@ -62,12 +62,15 @@ namespace BelreNor.Tests
             Assert.True(typedefs[0].IsComplex);
             Assert.DoesNotContain("typedef", blanked);
             Assert.EndsWith(";\nint x;\n", blanked);
+            Assert.Equal("id_t", Assert.Single(_parser.ParseTypedefs("typedef int id_t;", out blanked)).Name);
 
             string source = "int Twice(int v)\n{\n    return 2 * v;\n}\n#define HALF(v) ((v)/2)\nvoid Reset(void) { if (1) { } }\n";
             Assert.Equal("\n    return 2 * v;\n", Assert.Single(_parser.ParseFunctionDeclarations(source)).RawBody);
             List<FunctionDeclaration> declarations = _parser.ParseFunctionDeclarations2(source);
             Assert.Equal(new[] { "Twice", "Reset" }, declarations.Select(d => d.Name));
             Assert.Equal("void Reset(void) { if (1) { } }", declarations[1].RawBody);
+            Assert.Equal(new[] { "Twice" }, _parser.ParseFunctionDeclarations2("int Half(int v);\n" + source).Take(1).Select(d => d.Name));
+            Assert.Contains("(*done)", _parser.ParseFunctionDeclarations2("void Run(void (*done)(int))\n{\n}\n")[0].ToString());
         }
 
         [Fact]
@@ -76,6 +79,7 @@ namespace BelreNor.Tests
             string source = "int a; // one\n/* two\n three */ int b;\n//!~ feature --imports=x\n/*!~ build\n do it\n*/\n";
 
             Assert.Equal("int a;       \n/* two\n three */ int b;\n" + new string(' ', 24) + "\n/*!~ build\n do it\n*/\n", _parser.RemoveAllSingleLineComments(source));
+            Assert.Equal("/* http://x */ char *u = \"a//b\", c = '/';     ", _parser.RemoveAllSingleLineComments("/* http://x */ char *u = \"a//b\", c = '/'; // c"));
             Assert.StartsWith("int a; // one\n      \n          int b;\n", _parser.RemoveAllMultilineComments(source));
             Assert.Equal(new[] { " one", "!~ feature --imports=x" }, _parser.GetSingleLineCommentedBlocks(source));
             Assert.Equal(new[] { " two\n three ", "!~ build\n do it\n" }, _parser.GetMultilineCommentedBlocks(source));

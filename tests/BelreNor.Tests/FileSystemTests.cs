@@ -21,16 +21,19 @@ namespace BelreNor.Tests
                 string r = folder.Root;
                 folder.Write("lib/net/net.c", "");
                 folder.Write("lib/io/io.c", "");
+                folder.Write("lib/net.v2/net.c", "");
                 folder.Write("tests/test_a.c", "");
                 folder.Write("tests/test_b.c", "");
                 folder.Write("tests/helper.c", "");
                 folder.Write("tests/test_c.h", "");
                 PathGlobber globber = new PathGlobber(new DirectoryWrap());
 
-                Assert.Equal(new[] { r + "/lib", r + "/lib/io", r + "/lib/net" }, globber.ResolvePaths(new[] { "lib/*" }, r).OrderBy(p => p));
+                Assert.Equal(new[] { r + "/lib", r + "/lib/io", r + "/lib/net", r + "/lib/net.v2" }, globber.ResolvePaths(new[] { "lib/*" }, r).OrderBy(p => p));
                 Assert.Equal(new[] { r, r + "/tests" }, globber.ResolvePaths(new[] { "*", "-lib" }, r).OrderBy(p => p));
-                Assert.Equal(new[] { r + "/lib", r + "/lib/net" }, globber.ResolvePaths(new[] { "lib/n*" }, r).OrderBy(p => p));
-                Assert.Equal(new[] { r, r + "/lib", r + "/lib/io", r + "/lib/net", r + "/tests" }, globber.ResolvePaths(new[] { "*/*" }, r).OrderBy(p => p));
+                Assert.Equal(new[] { r + "/lib", r + "/lib/net", r + "/lib/net.v2" }, globber.ResolvePaths(new[] { "lib/n*" }, r).OrderBy(p => p));
+                Assert.Equal(new[] { r + "/lib", r + "/lib/net.v2" }, globber.ResolvePaths(new[] { "lib/net.v*" }, r).OrderBy(p => p));
+                Assert.Equal(new[] { r + "/lib", r + "/lib/net.v2" }, globber.ResolvePaths(new[] { "lib/*.v*" }, r).OrderBy(p => p));
+                Assert.Equal(new[] { r, r + "/lib", r + "/lib/io", r + "/lib/net", r + "/lib/net.v2", r + "/tests" }, globber.ResolvePaths(new[] { "*/*" }, r).OrderBy(p => p));
                 Assert.Equal(new[] { Path.Combine(r, "tests") }, globber.ResolvePaths(new[] { "tests" }, r));
                 Assert.Throws<ArgumentException>(() => globber.ResolvePaths(new[] { "*/*/*" }, r));
                 Assert.True(globber.ContainsGlob("-tests") && globber.ContainsGlob("lib/*") && !globber.ContainsGlob("tests"));
@@ -39,6 +42,7 @@ namespace BelreNor.Tests
                 Assert.Equal(new[] { r + "/a/x.c", r + "/b/x.c" }, new FileGlobber().ResolveFiles(files, "*.c", r));
                 Assert.Equal(new[] { "Speed", "Speedy" }, new FileGlobber().ResolveFiles(new[] { "Speed", "Speedy", "Motor_Speed" }, "speed*", string.Empty, false));
                 Assert.Equal(new[] { "Speed" }, new FileGlobber().ResolveFiles(new[] { "Speed", "Speedy" }, "speed", string.Empty, false));
+                Assert.Equal(new[] { "motor_io.c" }, new FileGlobber().ResolveFiles(new[] { "motor_io.c", "motor_io.h" }, "mo*io.c", string.Empty));
 
                 IEnumerable<string> converted;
                 Assert.Equal(r + "/tests;" + r + "/lib;", RelativeToAbsolutePathConverter.Convert("tests;\nlib;tests", r, out converted));

@@ -66,9 +66,12 @@ namespace BelreNor.Tests
         }
 
         [Fact]
-        public void GettersAndSettersOfDifferentPropertiesOrTypesAreNotPaired()
+        public void GettersAndSettersArePairedOnlyByPropertyAndType()
         {
             CParserUtils utils = new CParserUtils();
+            Assert.Equal("Speed", Assert.Single(utils.FindGetterSetterPairs(new List<Function> { new FunctionPrototype("int", "SpeedGet"), new FunctionPrototype("void", "SpeedSet", new[] { new FunctionParameter("int", "value") }) })).Name);
+            Assert.True(Variable.IsTypeKnown("Fraction"));
+
             List<Function> functions = new List<Function>
             {
                 new FunctionPrototype("int", "Speed_get"),
@@ -135,6 +138,12 @@ namespace BelreNor.Tests
             Assert.Equal("char*           Buffer_Read                    (int count) { return Buffer_Read_var; }", returner.CreateDeclaration());
             Assert.Equal("void            Buffer_Read_Returns            (char* value) { Buffer_Read_var = value; }", returner.CreateReturnsFunctionDeclaration());
             Assert.Equal("int             total", renderer.CreateVariableDeclaration(new Variable("int", "total")));
+
+            ReturnerFunctionPrototype.CodeRenderer = null;
+            ReturnerFunctionDeclaration.CodeRenderer = renderer;
+            ReturnerFunctionDeclaration declaration = new ReturnerFunctionDeclaration(new FunctionDeclaration(read), new Variable("char*", "buffer"), "return buffer;");
+            Assert.Equal("char*           Buffer_Read                    (int count) { return buffer; }", declaration.CreateDeclaration());
+            Assert.Equal(new ReturnerFunctionDeclaration(new FunctionDeclaration(read)), new ReturnerFunctionDeclaration(new FunctionDeclaration(read)));
 
             List<Variable> vars = new List<Variable> { new Variable("char", "name[]"), new Variable("char", "id[4]") };
             renderer.TransposeEmptyArrayVariables(vars);

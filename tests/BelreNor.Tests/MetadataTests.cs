@@ -69,6 +69,7 @@ namespace BelreNor.Tests
                 new TestCaseExpectation("t3", TestCaseResult.TIMED_OUT),
             }, TestCaseExpectation.FromStringArray(new[] { "t1:FAIL:msg", "t2:pass", "t3:timeout", "broken" }));
             Assert.Null(TestCaseExpectation.FromString("broken"));
+            Assert.Equal("t4:FAIL:at a:b", TestCaseExpectation.FromString("t4:fail:at a:b").ToString());
         }
 
         [Fact]
@@ -87,6 +88,8 @@ namespace BelreNor.Tests
             Assert.Equal("run", all.Arg0);
             Assert.True(all.TryGetValues("Key", out values));
             Assert.Equal(new[] { "a", "b" }, values);
+            Assert.Equal("Key", all.FindOption("key").Key);
+            Assert.Null(all.FindOption("key", true));
             Assert.False(all.TryGetValues(out values, "other", "missing"));
             Assert.Equal("flag", all[new[] { "missing", "flag" }].Key);
             all.AddOrReplace("flag", "on");
@@ -95,6 +98,7 @@ namespace BelreNor.Tests
             ExecutableBlock block = new ExecutableBlock(" build --fast\n --later=1\n", true);
             Assert.Equal(1, block.AttemptToParseAllOptions(1).Count);
             Assert.Equal(2, block.AttemptToParseAllOptions(-1).Count);
+            Assert.Equal(2, block.AttemptToParseAllOptions(5).Count);
             Assert.Equal("build", new ExecutableBlock(" build --fast --later=1", false).AttemptToParseAllOptions(1).Arg0);
 
             Assert.Equal("--mock=yes", MetadataParser.ParseFromString("Motor.h", new[] { "#io.h --mock=no", "#motor.h --mock=yes" }));

@@ -32,6 +32,19 @@ namespace BelreNor.Tests
         }
 
         [Fact]
+        public void ScriptOutputLargerThanThePipeIsGathered()
+        {
+            using (TempFolder folder = new TempFolder())
+            {
+                RubyScriptRunner runner = new RubyScriptRunner(new ProcessWrap());
+
+                runner.Run(folder.Write("loud.rb", "print 'x' * 200000"), string.Empty, 10000);
+
+                Assert.Equal(200000, runner.StandardOutContentsGatheredFromScript.Length);
+            }
+        }
+
+        [Fact]
         public void MissingTestFileRaisesArtifactGenerationException()
         {
             using (TempFolder folder = new TempFolder())

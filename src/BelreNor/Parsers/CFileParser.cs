@@ -293,6 +293,27 @@ namespace BelreNor.Parsers
                     }
                 }         
 
+                // string and character literals, and block comments, are copied whole: a '//' inside them is no comment
+                if(!in_comment_region && (c == '"' || c == '\'' || (c == '*' && will_be_a_single_line_comment)))
+                {
+                    if(will_be_a_single_line_comment)
+                        result.Append('/');
+                    will_be_a_single_line_comment = false;
+
+                    // a literal ends at its unescaped closing quote or at the end of its line
+                    int literal_end = (c == '*') ? source_code.IndexOf("*/", source_index + 1) + 1 : source_index + 1;
+                    while(c != '*' && literal_end < source_code.Length && source_code[literal_end] != c && source_code[literal_end] != '\n')
+                        literal_end += (source_code[literal_end] == '\\') ? 2 : 1;
+
+                    if(literal_end <= source_index || literal_end >= source_code.Length)
+                        literal_end = source_code.Length - 1;
+
+                    result.Append(source_code, source_index, literal_end - source_index + 1);
+                    source_index = literal_end;
+
+                    goto PARSE_LOOP;
+                }
+
                 // if the current character is a '/' and we're not in a comment region
                 if(c == '/' & !in_comment_region)
                 {
@@ -1585,7 +1606,7 @@ namespace BelreNor.Parsers
             // we'll do that after we've removed the comments, to ensure a smooth string
 
             // make sure we trim it so that it doesnt contain unnecessary whitespace chars
-            string sub = source_code.Substring(index, (end_index + 2) - index).Trim();
+            string sub = source_code.Substring(index, (end_index + 1) - index).Trim();
             
             return sub;
         }
@@ -1878,9 +1899,9 @@ namespace BelreNor.Parsers
             // group 1 = eg 'extern const   int[8]', ' Macro* global[ 4   ]'
             // group 2 = 'name'
             // group 3 = params
-            // group 4 (whitespace)
+            // group 4 = one character of the params
             // group 5 = start curly brace
-            string regex = @"([^;{}]*?)\s*((?:[a-z_][a-z0-9_]*))\s*\(\s*((.|\s)*?)\s*\)\s*({)";
+            string regex = @"([^;{}]*?)\s*((?:[a-z_][a-z0-9_]*))\s*\(\s*(([^;{}])*?)\s*\)\s*({)";
             Regex pattern = new Regex(regex, RegexOptions.Multiline | RegexOptions.IgnoreCase);
 
             int search_index = 0;

@@ -403,7 +403,7 @@ namespace BelreNor.Parsers
 			type = type.ToLower();
 
 			foreach ( var known_type in known_variable_types)
-				if ( type == known_type )
+				if ( type == known_type.ToLower() )
 					return true;
 
 			return false;

@@ -38,7 +38,7 @@ namespace BelreNor.Parsers
 
 			string chunk = string.Empty;
 
-			for (int i = 0; i < limit_to_lines; i++) chunk += Lines [i] + Environment.NewLine;
+			for (int i = 0; i < limit_to_lines && i < Lines.Length; i++) chunk += Lines [i] + Environment.NewLine;
 
 			return OptionParser.ParseAllOptions (chunk);
 		}

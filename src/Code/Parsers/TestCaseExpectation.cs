@@ -48,7 +48,7 @@ namespace BelreNor.Parsers
 
         public static TestCaseExpectation FromString (string raw)
         {
-            var buffer = raw.Split (':');
+            var buffer = raw.Split (new char[] { ':' }, 3);
 
             if (buffer.Length < 2)
                 return null;

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 
 using SystemInterface.IO;
 using SystemInterface.Diagnostics;
@@ -14,6 +15,7 @@ namespace BelreNor.RubyRunner
     public class RubyScriptRunner : IRubyScriptRunner
     {
         IProcess _process;
+        Task<string> _standard_out, _standard_error;
         
         public string StandardOutContentsGatheredFromScript { get; private set; }
         public string StandardErrorContentsGatheredFromScript { get; private set; }
@@ -34,6 +36,10 @@ namespace BelreNor.RubyRunner
             if (StartProcessAndCheckIfStarted()) 
                 throw new RubyScriptRunnerException("Ruby Failed To Start");
 
+            // read both pipes while the script runs, so that a full pipe never blocks it
+            _standard_out = _process.StandardOutput.ReadToEndAsync();
+            _standard_error = _process.StandardError.ReadToEndAsync();
+
             DateTime startTime = DateTime.Now;
  			long startTimeTicks = startTime.Ticks;
 
@@ -46,8 +52,8 @@ namespace BelreNor.RubyRunner
                     HandleScriptTimeout();
             }
 
-            StandardOutContentsGatheredFromScript = _process.StandardOutput.ReadToEnd();
-            StandardErrorContentsGatheredFromScript = _process.StandardError.ReadToEnd();
+            StandardOutContentsGatheredFromScript = _standard_out.Result;
+            StandardErrorContentsGatheredFromScript = _standard_error.Result;
         }
 
         private bool StartProcessAndCheckIfStarted()
@@ -64,8 +70,8 @@ namespace BelreNor.RubyRunner
         {
             _process.Kill();
 
-            StandardOutContentsGatheredFromScript = _process.StandardOutput.ReadToEnd();
-            StandardErrorContentsGatheredFromScript = _process.StandardError.ReadToEnd();
+            StandardOutContentsGatheredFromScript = _standard_out.Result;
+            StandardErrorContentsGatheredFromScript = _standard_error.Result;
 
             throw new RubyScriptRunnerException("Script Timed Out");         
         }

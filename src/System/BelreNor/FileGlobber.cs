@@ -114,6 +114,11 @@ namespace BelreNor
                         continue;
                     }
 
+                    if (!string.IsNullOrEmpty(extension) && System.IO.Path.GetExtension(file) != extension)
+                    {
+                        continue;
+                    }
+
                     toReturn.Add(file);
                 }
                 else

@@ -92,13 +92,13 @@ namespace BelreNor
 
                             foreach (string dir in paths_of_directories)
                             {
-                                if (bothStar && Path.GetFileNameWithoutExtension(dir).ToLower().Contains(dirGlob_without_stars.ToLower()))
+                                if (bothStar && Path.GetFileName(dir).ToLower().Contains(dirGlob_without_stars.ToLower()))
                                     temp.Add(dir);
 
                                 else if (glob_ends_with_star && dir.ToLower().EndsWith(dirGlob_without_stars.ToLower()))
                                     temp.Add(dir);
 
-                                else if (glob_begin_with_star && Path.GetFileNameWithoutExtension(dir).ToLower().StartsWith(dirGlob_without_stars.ToLower()))
+                                else if (glob_begin_with_star && Path.GetFileName(dir).ToLower().StartsWith(dirGlob_without_stars.ToLower()))
                                     temp.Add(dir);
                             }//end of;
                         }

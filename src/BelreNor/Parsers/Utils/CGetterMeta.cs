@@ -41,7 +41,7 @@ namespace BelreNor.Parsers.Utils
 
 			// Can't be any shorter than 1 character.
 			// foobarG-e-t
-			else if ( name.EndsWith( "get" )  && char.IsUpper( name[ name.Length - 3 ] ) && name.Length > 3 )
+			else if ( name.EndsWith( "get", StringComparison.OrdinalIgnoreCase )  && char.IsUpper( name[ name.Length - 3 ] ) && name.Length > 3 )
 			{
 				long_name = short_name = name.Substring( 0, name.Length - 3);
 				return new GetterMeta( long_name, short_name, true, function, true );

@@ -43,7 +43,7 @@ namespace BelreNor.Parsers.Utils
 
 			// Can't be any shorter than 1 character.
 			// foobarS-e-t
-			else if ( name.EndsWith( "set" )  && char.IsUpper( name[ name.Length - 3 ] ) && name.Length > 3 )
+			else if ( name.EndsWith( "set", StringComparison.OrdinalIgnoreCase )  && char.IsUpper( name[ name.Length - 3 ] ) && name.Length > 3 )
 			{
 				long_name = short_name = name.Substring( 0, name.Length - 3);
 				return new SetterMeta( long_name, short_name, true, function, true );

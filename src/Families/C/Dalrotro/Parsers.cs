@@ -112,11 +112,11 @@ namespace BelreNor.Parsers
 
         public Option FindOption(string with_name, bool case_sensitive_match)
         {
-            if (case_sensitive_match) with_name = with_name.ToLower();
+            if (!case_sensitive_match) with_name = with_name.ToLower();
             foreach (Option o in _options)
             {
                 string s = o.Key;
-                if (case_sensitive_match) s = s.ToLower();
+                if (!case_sensitive_match) s = s.ToLower();
                 if (s == with_name) return o;
             }
             return null;

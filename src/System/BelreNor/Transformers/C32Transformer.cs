@@ -132,6 +132,7 @@ namespace BelreNor.Transformers
                 
                 //Last Version
                 int endOfLineDigitMark = trimLine.IndexOf(':', 1);
+                if (endOfLineDigitMark < 0) return transcript;
                 int endOfColumnDigitMark = trimLine.IndexOf(':', endOfLineDigitMark + 1);
                 int endOfWarningTypeLabel = trimLine.IndexOf(':', endOfColumnDigitMark + 1);
 

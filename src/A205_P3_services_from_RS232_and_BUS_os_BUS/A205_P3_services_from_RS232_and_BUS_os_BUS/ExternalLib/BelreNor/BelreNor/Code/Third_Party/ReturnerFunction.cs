@@ -116,8 +116,8 @@ namespace BelreNor.Code.Types
     public class ReturnerFunctionDeclaration : ReturnerFunctionPrototype
     {
         new public Function ReturnsFunction { get; set; }
-        new public Variable Variable { get; set; }
-        new static public ICodeRenderer CodeRenderer { get; set; }
+        new public Variable Variable { get { return base.Variable; } set { base.Variable = value; } }
+        new static public ICodeRenderer CodeRenderer { get { return ReturnerFunctionPrototype.CodeRenderer; } set { ReturnerFunctionPrototype.CodeRenderer = value; } }
 
         /// <summary>
         /// Copy constructor.

@@ -153,6 +153,7 @@ namespace BelreNor.Code.Types
         /// </summary>
         public Variable()
         {
+            this.TypeQualifiers = new string[ 0 ];
         }
 
         /// <summary>
@@ -313,7 +314,7 @@ namespace BelreNor.Code.Types
             type = type.ToLower();
             foreach ( string known_type in Variable.known_variable_types )
             {
-                if ( type == known_type )
+                if ( type == known_type.ToLower() )
                     return true;
             }
             return false;
