@@ -84,11 +84,11 @@ namespace BelreNor.Parsers.Utils
         {
             if (functions == null) throw new ArgumentNullException("functions");
 
-            IEnumerable<T> void_returners = from T func in functions
+            IEnumerable<T> void_returners = from func in functions
                                    where func.ReturnsVoid
                                    select func;
 
-            return void_returners.Cast<T>().ToList();
+            return void_returners.ToList();
         }
 
         public List<T> FilterFunctions<T>(List<T> functions, List<T> to_filter) where T : Function
@@ -100,7 +100,7 @@ namespace BelreNor.Parsers.Utils
                                          where !to_filter.Contains(func)
                                          select func;
 
-            return other_funcs.Cast<T>().ToList();
+            return other_funcs.ToList();
         }
 
         // This method is very dependent on conventions that can result in false positives

@@ -62,7 +62,7 @@ namespace BelreNor.Parsers.Utils
             // Now filter out service functions (returning void)
             // obtain the remaining functions and add them to the list of not-quite-figured-out functions.
             retval.ReturningFunctions = 
-                filter_out_service_functions(remaining_functions, retval.Services).Cast<ReturnerFunctionPrototype>().ToList();
+                filter_out_service_functions(remaining_functions, retval.Services);
 
             // Set raw source code
             retval.RawSourceCode = source_code;

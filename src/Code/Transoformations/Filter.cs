@@ -334,7 +334,7 @@ namespace BelreNor.Code.Transoformations{
                     else{
                         foreach(var sv in sub_values){
                             List<GetterSetterPair> ignored;
-                            pairs = filter_pairs_ignore(pairs, pairs_name_list, sv, out ignored).Cast<GetterSetterPair>().ToList();
+                            pairs = filter_pairs_ignore(pairs, pairs_name_list, sv, out ignored);
                             get_list_of_functions_from_pairs(ignored, ref ignored_entities);
                         }
                     }
@@ -379,8 +379,7 @@ namespace BelreNor.Code.Transoformations{
                     else{
                         foreach(var sv in sub_values){
                             List<GetterSetterPair> fake_pairs_ignored;
-                            pairs = filter_pairs_ignore(pairs, pairs_name_list, sv, out fake_pairs_ignored)
-                                .Cast<GetterSetterPair>().ToList();
+                            pairs = filter_pairs_ignore(pairs, pairs_name_list, sv, out fake_pairs_ignored);
                             get_list_of_functions_from_pairs(fake_pairs_ignored, ref ignored_entities);
 
                             List<CEntityBase> fake_returners_ignored;
@@ -423,8 +422,7 @@ namespace BelreNor.Code.Transoformations{
                     ignored_entities.AddRange(ig_vars);
 
                     List<GetterSetterPair> fake_pairs_ignored;
-                    pairs = filter_pairs_ignore(pairs, pairs_name_list, saf, out fake_pairs_ignored)
-                                .Cast<GetterSetterPair>().ToList();
+                    pairs = filter_pairs_ignore(pairs, pairs_name_list, saf, out fake_pairs_ignored);
                     get_list_of_functions_from_pairs(fake_pairs_ignored, ref ignored_entities);
 
                     List<CEntityBase> fake_returners_ignored;

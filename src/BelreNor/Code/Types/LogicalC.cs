@@ -122,7 +122,7 @@ namespace BelreNor.Code.Types
         /// </summary>
         /// <param name="reference"></param>
         public LogicalCSource(LogicalCSource reference)
-            : base((LogicalCBase<FunctionDeclaration>)reference)
+            : base(reference)
         {
         }
 
@@ -160,7 +160,7 @@ namespace BelreNor.Code.Types
         /// </summary>
         /// <param name="reference"></param>
         public LogicalCHeader(LogicalCHeader reference)
-            : base((LogicalCBase<FunctionPrototype>)reference)
+            : base(reference)
         {
             this.ContainsExternCBlocks = reference.ContainsExternCBlocks;
         }
