@@ -33,7 +33,7 @@ namespace BelreNor
                 //Trim path
                 string metaPath = paths[i].Trim();
                 bool wasItemFlaggedForRemoval = (metaPath.StartsWith("-"));
-                string rawPath = metaPath = metaPath.Trim(new char[] {'-'});
+                metaPath = metaPath.Trim(new char[] {'-'});
 
                 //Contains item to be globbed.
                 if (metaPath.Contains("*"))
@@ -129,8 +129,7 @@ namespace BelreNor
             List<string> paths_converted = new List<string>();
             foreach (string item in paths)
                 paths_converted.Add(item.Replace("/", @"\").Replace(@"\\", @"\"));
-            paths = paths_converted.ToArray();
-            return paths;
+            return paths_converted.ToArray();
         }
 
         public bool ContainsGlob(string path)

@@ -68,17 +68,16 @@ namespace BelreNor.Features
 		{
 			List<FeatureMetaScript> scripts_found = new List<FeatureMetaScript>();
 			options_extracted = new List<AllOptions>();
-			ExecutableBlock codeOnlyBlock = block;
 
-			AllOptions options = codeOnlyBlock.AttemptToParseAllOptions(1);
+			AllOptions options = block.AttemptToParseAllOptions(1);
 			string decl_word = options.Arg0.ToLower();
 			if(path_keys.Contains(decl_word.ToLower()) && ignore_path_import_arg_aliases.Contains(feature_import_args.ToLower()))
 				return scripts_found;
 
 			if(script_keys.Contains(decl_word))
 			{
-				string[] arr_lines = codeOnlyBlock.Lines.Skip(1).ToArray();
-				scripts_found.Add(new FeatureMetaScript(options.Arg0, arr_lines, codeOnlyBlock.Filename));
+				string[] arr_lines = block.Lines.Skip(1).ToArray();
+				scripts_found.Add(new FeatureMetaScript(options.Arg0, arr_lines, block.Filename));
 				options_extracted.Add(options);
 			}
 			return scripts_found;

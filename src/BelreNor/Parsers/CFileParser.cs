@@ -1084,10 +1084,8 @@ namespace BelreNor.Parsers
                     if(isVoid && discard_null_types)
                         return null;
 
-                    string m = foundType = foundType + " " + param.Trim(new char[] { ' ', '_' });
-
                     // add our variable found
-                    type_name_pairs.Add(m);
+                    type_name_pairs.Add(foundType + " " + param.Trim(new char[] { ' ', '_' }));
                 }
 
                 output = string.Empty;
@@ -1411,7 +1409,7 @@ namespace BelreNor.Parsers
                     bool empty_array_count = string.IsNullOrEmpty(array_count);
 
                     // if the value inside the array declaration is not a number
-                    bool non_number_array_count = false == int.TryParse(array_count, out int deleteme);
+                    bool non_number_array_count = false == int.TryParse(array_count, out _);
 
 
                     if(string.IsNullOrEmpty(preceeding_dtype_and_qualifiers) ||
@@ -1946,7 +1944,7 @@ namespace BelreNor.Parsers
                     // now we parse the function body using curly-brace counter
                     int end_index;
 
-                    string body = parse_curly_bracket_block(raw_source_code, match.Groups[5].Index, out end_index);
+                    parse_curly_bracket_block(raw_source_code, match.Groups[5].Index, out end_index);
 
                     if(end_index < 0)
                         continue;
@@ -2008,7 +2006,6 @@ namespace BelreNor.Parsers
             Regex pattern = new Regex(regex, RegexOptions.Multiline | RegexOptions.IgnoreCase);
 
             int search_index = 0;
-            List<FunctionDeclaration> result = new List<FunctionDeclaration>();
 
             while(search_index < raw.Length)
             {
@@ -2147,11 +2144,6 @@ namespace BelreNor.Parsers
         private static FunctionDeclaration parse_function_body(FunctionPrototype signature, string source_code, int offset)
         {
             FunctionDeclaration ret = null;
-
-            // calculate \n or \r\n from original source code, where Environment.NewLine is same style as the run-time environment
-            // which should be OK since we're purely parsing and not writing
-            // calc does not depend on using the one in the original source code!
-            int endline_size_offset = Environment.NewLine.Length; // assume windows style
 
             // watch out for braces on the following line
             string potential_bracket = source_code.Substring(offset).Trim();

@@ -141,10 +141,8 @@ namespace BelreNor.Code.Transoformations{
                         foreach(var sv in sub_values){
                             pairs.AddRange(filter_pairs_only(logical_code.GetterSetterPairs, pairs_name_list, sv));
                         
-                            var rets = filter_entity_only(logical_code.ReturningFunctions, returners_name_list, sv)
-                                .Cast<ReturnerFunctionPrototype>().ToList();
-                            foreach(var r in rets)
-                                returners.Add(r);
+                            returners.AddRange(filter_entity_only(logical_code.ReturningFunctions, returners_name_list, sv)
+                                .Cast<ReturnerFunctionPrototype>().ToList());
                         
                             services.AddRange(filter_entity_only(logical_code.Services, services_name_list, sv)
                                 .Cast<FunctionT>().ToList());
@@ -163,12 +161,9 @@ namespace BelreNor.Code.Transoformations{
                             .Cast<Variable>().ToList());
                     if(!all_pairs)
                         pairs.AddRange(filter_pairs_only(logical_code.GetterSetterPairs, pairs_name_list, saf));
-                    if(!all_returners){
-                        var rets = filter_entity_only(logical_code.ReturningFunctions, returners_name_list, saf)
-                            .Cast<ReturnerFunctionPrototype>().ToList();
-                        foreach(var r in rets)
-                            returners.Add(r);
-                    }
+                    if(!all_returners)
+                        returners.AddRange(filter_entity_only(logical_code.ReturningFunctions, returners_name_list, saf)
+                            .Cast<ReturnerFunctionPrototype>().ToList());
                     if(!all_services)
                         services.AddRange(filter_entity_only(logical_code.Services, services_name_list, saf)
                             .Cast<FunctionT>().ToList());
@@ -526,7 +521,7 @@ namespace BelreNor.Code.Transoformations{
         static bool is_a_key(string key, string value, out List<string> sub_values){
             sub_values = new List<string>();
             if(value.StartsWith(key)){
-                int start = value.IndexOf(':'), end = value.IndexOf('=');
+                int start = value.IndexOf(':');
                 if(start > 0){
                     var values_string = value.Substring(start+1).Replace(":", " ").Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
                     foreach(var v in values_string)
