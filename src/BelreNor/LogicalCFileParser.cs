@@ -124,7 +124,7 @@ namespace BelreNor.Parsers.Utils
 
         #region "Common" bits
 
-        private bool strip_extern_c_blocks(ref string source_code) { int num = 0; source_code = _parser.RemoveAllExternCBlocks(source_code, out num); return num > 0; }
+        private bool strip_extern_c_blocks(ref string source_code) { int block_count = 0; source_code = _parser.RemoveAllExternCBlocks(source_code, out block_count); return block_count > 0; }
 
         private List<string> obtain_header_file_list(string source_code) { return _parser.GetIncludedFileList(source_code); }
 

@@ -85,9 +85,9 @@ namespace BelreNor
                             SearchOption option = (globDepth == 1) ? SearchOption.TopDirectoryOnly : SearchOption.AllDirectories;
 
                             string[] paths_of_directories = _dir.GetDirectories(metaPath, "*", option);
-                            bool glob_ends_with_star = dirGlob.StartsWith("*");
-                            bool glob_begin_with_star = dirGlob.EndsWith("*");
-                            bool bothStar = glob_begin_with_star & glob_ends_with_star;
+                            bool glob_begins_with_star = dirGlob.StartsWith("*");
+                            bool glob_ends_with_star = dirGlob.EndsWith("*");
+                            bool bothStar = glob_ends_with_star & glob_begins_with_star;
                             string dirGlob_without_stars = dirGlob.Trim(new char[] { '*', '\\' });
 
                             foreach (string dir in paths_of_directories)
@@ -95,10 +95,10 @@ namespace BelreNor
                                 if (bothStar && Path.GetFileName(dir).ToLower().Contains(dirGlob_without_stars.ToLower()))
                                     temp.Add(dir);
 
-                                else if (glob_ends_with_star && dir.ToLower().EndsWith(dirGlob_without_stars.ToLower()))
+                                else if (glob_begins_with_star && dir.ToLower().EndsWith(dirGlob_without_stars.ToLower()))
                                     temp.Add(dir);
 
-                                else if (glob_begin_with_star && Path.GetFileName(dir).ToLower().StartsWith(dirGlob_without_stars.ToLower()))
+                                else if (glob_ends_with_star && Path.GetFileName(dir).ToLower().StartsWith(dirGlob_without_stars.ToLower()))
                                     temp.Add(dir);
                             }//end of;
                         }

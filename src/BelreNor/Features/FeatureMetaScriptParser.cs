@@ -132,9 +132,9 @@ namespace BelreNor.Features
 			feature_graph.Add(feature.Name);
 
 			List<ImportedFeature> dependencies_to_add = get_list_of_dependencies(scripts_options_extracted, feature.IsTopLevel);
-			foreach(ImportedFeature lonely_dep in dependencies_to_add)
+			foreach(ImportedFeature imported_feature in dependencies_to_add)
 			{
-				string dep = lonely_dep.Name;
+				string dep = imported_feature.Name;
 				int x = dep.IndexOf(':');
                 string dep_name, dep_args;
                 if(x > 0)
@@ -154,14 +154,14 @@ namespace BelreNor.Features
                     dep_feature = find_feature(dep_name, feature.RelativeDirectory, all_features);
 					if(dep_feature != null)
 					{
-						Feature ff = features_to_ignore.Find(_f => _f.Name == dep_feature.Name);
-						if(ff != null)
+						Feature ignored_feature = features_to_ignore.Find(f => f.Name == dep_feature.Name);
+						if(ignored_feature != null)
 							continue;
 					}
                 }
                 catch(UnknownFeatureException ex)
                 {
-                	if(!lonely_dep.IsVirtualImport)
+                	if(!imported_feature.IsVirtualImport)
                 	{
 	                    feature_graph.Add(dep_name);
 	                    throw new UnknownFeatureException(ex.Message + ": " + dependency_graph_to_string(feature_graph));
@@ -182,7 +182,7 @@ namespace BelreNor.Features
 				}
 				else
 				{
-					if(!lonely_dep.IsVirtualImport)
+					if(!imported_feature.IsVirtualImport)
 					{
 						feature_graph.Add(dep_name);
 	                	throw new UnknownFeatureException("Could not locate '" + dep_name + "' dependency: " + dependency_graph_to_string(feature_graph));
@@ -212,17 +212,17 @@ namespace BelreNor.Features
 			if(feature_name.StartsWith("/") || feature_name.StartsWith("\\"))
 			{
 				// We know it's a absolute path...
-				string name_lower = feature_name.Trim(new char[] { '/', '\\' }).Replace('\\', '/');
-				return find_feature_from_list_of_features(name_lower, all_features);
+				string absolute_name = feature_name.Trim(new char[] { '/', '\\' }).Replace('\\', '/');
+				return find_feature_from_list_of_features(absolute_name, all_features);
 			}
 
-			string test_refrence = feature_name.Trim(new char[] { '/', '\\' }).Replace('\\', '/');
+			string trimmed_name = feature_name.Trim(new char[] { '/', '\\' }).Replace('\\', '/');
 			string feature_name_abs_search = to_absolute_path(relative_directory, feature_name);
 
 			Feature found_in_list = find_feature_from_list_of_features(feature_name_abs_search, all_features);
 			if(found_in_list == null)
 			{
-				List<Feature> multiple_features = find_all_features_across_namespaces(test_refrence, all_features);
+				List<Feature> multiple_features = find_all_features_across_namespaces(trimmed_name, all_features);
 				if(multiple_features.Count == 1)
 					found_in_list = multiple_features[0];
 				else if(multiple_features.Count > 1)
@@ -237,9 +237,9 @@ namespace BelreNor.Features
 
 		private static Feature find_feature_from_list_of_features(string name, List<Feature> all_features)
 		{
-			foreach(Feature full_name in all_features)
-				if(full_name.Name.ToLower() == name)
-					return full_name;
+			foreach(Feature feature in all_features)
+				if(feature.Name.ToLower() == name)
+					return feature;
 			return null;
 		}
 
@@ -247,8 +247,8 @@ namespace BelreNor.Features
 		{
 			List<Feature> found_features = new List<Feature>();
 			List<string> namespace_tree = new List<string>(){""};
-			foreach(Feature feature_name in all_features)
-				populate_namespace_tree(feature_name.RelativeDirectory, namespace_tree);
+			foreach(Feature feature in all_features)
+				populate_namespace_tree(feature.RelativeDirectory, namespace_tree);
 
 			foreach(string rel_folder in namespace_tree)
 			{

@@ -14,15 +14,15 @@ namespace BelreNor
 		}
 		public override bool Equals( object obj )
 		{
-			FeatureMetaScript local = obj as FeatureMetaScript;
-			if ( local == null ) return false;
+			FeatureMetaScript other = obj as FeatureMetaScript;
+			if ( other == null ) return false;
 
-			else if ( local.TargetName != this.TargetName ) return false;
-			else if ( local.Content.Length != this.Content.Length ) return false;
+			else if ( other.TargetName != this.TargetName ) return false;
+			else if ( other.Content.Length != this.Content.Length ) return false;
 			else
 			{
-				for ( int i = 0; i < local.Content.Length; i ++ )
-					if ( local.Content[ i ] != this.Content[ i ] )
+				for ( int i = 0; i < other.Content.Length; i ++ )
+					if ( other.Content[ i ] != this.Content[ i ] )
 						return false;
 				return true;
 			}

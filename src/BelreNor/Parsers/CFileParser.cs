@@ -1924,7 +1924,7 @@ namespace BelreNor.Parsers
                     // i.e "/* */ \n\r extern volatile const unsigned [ 8 ]"
                     //                   ^-----------------------------|
 
-                    int return_type_start_index = match.Index + find_first_non_zero_char(return_type_raw);
+                    int return_type_start_index = match.Index + find_first_letter_or_digit(return_type_raw);
 
                     var return_type_mod = return_type_raw.Trim();
 
@@ -2061,7 +2061,7 @@ namespace BelreNor.Parsers
             return output.ToArray();
         }
 
-        private static int find_first_non_zero_char(string raw)
+        private static int find_first_letter_or_digit(string raw)
         {
             // find the first letter or digit index
             // group 1 of the regex above can have leading whitespace before the return type

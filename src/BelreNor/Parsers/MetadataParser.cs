@@ -19,17 +19,16 @@ namespace BelreNor.Parsers
 
         private static string getMetadataContentForFile(string metaData, string fileName)
         {
-            int t;
-            t = metaData.IndexOf("--");
-            if (t < 2) throw new FormatException("Mock config MetaData does not adheres to expected format.");
+            int optionsStart = metaData.IndexOf("--");
+            if (optionsStart < 2) throw new FormatException("Mock config MetaData does not adheres to expected format.");
 
-            string f = metaData.Substring(1, t - 2).ToLower();
+            string metaDataFileName = metaData.Substring(1, optionsStart - 2).ToLower();
 
-            string a = string.Empty;
-            if (f == fileName)
-                a = metaData.Substring(t, metaData.Length - t);
+            string content = string.Empty;
+            if (metaDataFileName == fileName)
+                content = metaData.Substring(optionsStart, metaData.Length - optionsStart);
 
-            return a;
+            return content;
         }
    }
 }

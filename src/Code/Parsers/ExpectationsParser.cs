@@ -109,12 +109,12 @@ namespace BelreNor.Parsers
 				}
 			}
 
-			string callback = string.Empty;
+			string expected_message = string.Empty;
 
 			if (message_parts.Count > 0)
-				callback = message_parts.Pop ();
+				expected_message = message_parts.Pop ();
 
-			return callback;
+			return expected_message;
 		}
 
         const string EXPECTATION_TOKEN = "_SHOULD_";

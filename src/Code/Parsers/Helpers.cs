@@ -21,7 +21,7 @@ namespace BelreNor.Parsers
 
 		public static List<string> GetWords (string line, int skip_index)
         {
-            var containees = new List<string>();
+            var words = new List<string>();
             
 			Regex regex = new Regex (@"\b([a-z][a-z0-9_]*)\b", 
                                      RegexOptions.IgnoreCase 
@@ -38,10 +38,10 @@ namespace BelreNor.Parsers
                     break;
                 }
                 searchStart = aMatch.Index + aMatch.Length;
-                containees.Add (aMatch.Groups [0].Value);
+                words.Add (aMatch.Groups [0].Value);
             }
 
-            return containees;
+            return words;
         }
 
 		public static List<string> GetWords (string line)

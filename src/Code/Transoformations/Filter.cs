@@ -61,9 +61,9 @@ namespace BelreNor.Code.Transoformations{
             var returners_name_list = Helpers.CreateListofNames(logical_code.ReturningFunctions).ToArray();
             
             foreach(var str in globs){
-                var saf = str.ToLower();
+                var glob = str.ToLower();
                 List<string> sub_values;
-                if(is_constant_key(saf, out sub_values)){
+                if(is_constant_key(glob, out sub_values)){
                     if(sub_values.Count == 0){
                         all_consts = true;
                         consts.AddRange(logical_code.DeclaredConstants);
@@ -74,7 +74,7 @@ namespace BelreNor.Code.Transoformations{
                                 .Cast<MacroConstant>().ToList());
                     }
                 }
-                else if(is_typedefs_key(saf, out sub_values)){
+                else if(is_typedefs_key(glob, out sub_values)){
                     if(sub_values.Count == 0){
                         all_typedefs = true;
                         typedefs.AddRange(logical_code.DeclaredTypes);
@@ -85,7 +85,7 @@ namespace BelreNor.Code.Transoformations{
                                 .Cast<Typedef>().ToList());
                     }
                 }
-                else if(is_variable_key(saf, out sub_values)){
+                else if(is_variable_key(glob, out sub_values)){
                     if(sub_values.Count == 0){
                         all_vars = true;
                         vars.AddRange(logical_code.ExternedVariables);
@@ -96,7 +96,7 @@ namespace BelreNor.Code.Transoformations{
                                 .Cast<Variable>().ToList());
                     }
                 }
-                else if(is_getter_setter_key(saf, out sub_values)){
+                else if(is_getter_setter_key(glob, out sub_values)){
                     if(sub_values.Count == 0){
                         all_pairs = true;
                         pairs.AddRange(logical_code.GetterSetterPairs);
@@ -106,7 +106,7 @@ namespace BelreNor.Code.Transoformations{
                             pairs.AddRange(filter_pairs_only(logical_code.GetterSetterPairs, pairs_name_list, sv));
                     }
                 }
-                else if(is_returners_key(saf, out sub_values)){
+                else if(is_returners_key(glob, out sub_values)){
                     if(sub_values.Count == 0){
                         all_returners = true;
                         returners.AddRange(logical_code.ReturningFunctions);
@@ -117,7 +117,7 @@ namespace BelreNor.Code.Transoformations{
                                 .Cast<ReturnerFunctionPrototype>().ToList());
                     }
                 }
-                else if(is_services_key(saf, out sub_values)){
+                else if(is_services_key(glob, out sub_values)){
                     if(sub_values.Count == 0){
                         all_services = true;
                         services.AddRange(logical_code.Services);
@@ -128,7 +128,7 @@ namespace BelreNor.Code.Transoformations{
                                 .Cast<FunctionT>().ToList());
                     }
                 }
-                else if(is_functions_key(saf, out sub_values)){
+                else if(is_functions_key(glob, out sub_values)){
                     if(sub_values.Count == 0){
                         all_pairs = true;
                         pairs.AddRange(logical_code.GetterSetterPairs);
@@ -151,21 +151,21 @@ namespace BelreNor.Code.Transoformations{
                 }
                 else{//else default to *
                     if(!all_consts)
-                        consts.AddRange(filter_entity_only(logical_code.DeclaredConstants, consts_name_list, saf)
+                        consts.AddRange(filter_entity_only(logical_code.DeclaredConstants, consts_name_list, glob)
                             .Cast<MacroConstant>().ToList());
                     if(!all_typedefs)
-                        typedefs.AddRange(filter_entity_only(logical_code.DeclaredTypes, types_name_list, saf)
+                        typedefs.AddRange(filter_entity_only(logical_code.DeclaredTypes, types_name_list, glob)
                             .Cast<Typedef>().ToList());
                     if(!all_vars)
-                        vars.AddRange(filter_entity_only(logical_code.ExternedVariables, vars_name_list, saf)
+                        vars.AddRange(filter_entity_only(logical_code.ExternedVariables, vars_name_list, glob)
                             .Cast<Variable>().ToList());
                     if(!all_pairs)
-                        pairs.AddRange(filter_pairs_only(logical_code.GetterSetterPairs, pairs_name_list, saf));
+                        pairs.AddRange(filter_pairs_only(logical_code.GetterSetterPairs, pairs_name_list, glob));
                     if(!all_returners)
-                        returners.AddRange(filter_entity_only(logical_code.ReturningFunctions, returners_name_list, saf)
+                        returners.AddRange(filter_entity_only(logical_code.ReturningFunctions, returners_name_list, glob)
                             .Cast<ReturnerFunctionPrototype>().ToList());
                     if(!all_services)
-                        services.AddRange(filter_entity_only(logical_code.Services, services_name_list, saf)
+                        services.AddRange(filter_entity_only(logical_code.Services, services_name_list, glob)
                             .Cast<FunctionT>().ToList());
                 }
             }
@@ -211,9 +211,9 @@ namespace BelreNor.Code.Transoformations{
         }
         static List<GetterSetterPair> filter_pairs_only(IEnumerable<GetterSetterPair> pairs, string[] pairs_name_list, string glob){
             var ret = new List<GetterSetterPair>();
-            var stuffs = Globber.ResolveFiles(pairs_name_list, glob, string.Empty, false);
-            foreach(var pair in stuffs){
-                var found_pair = find_getter_setter(pairs, pair);
+            var names = Globber.ResolveFiles(pairs_name_list, glob, string.Empty, false);
+            foreach(var name in names){
+                var found_pair = find_getter_setter(pairs, name);
                 if(!ret.Contains( found_pair ))
                     ret.Add( found_pair );
             }
@@ -291,9 +291,9 @@ namespace BelreNor.Code.Transoformations{
             var ignored_entities = new List<CEntityBase>();
             bool typedefs_used = false;
             foreach(var str in globs){
-                var saf = str.ToLower();
+                var glob = str.ToLower();
                 List<string> sub_values;
-                if(is_constant_key(saf, out sub_values)){
+                if(is_constant_key(glob, out sub_values)){
                     if(sub_values.Count == 0){
                         ignored_entities.AddRange(logical_code.DeclaredConstants);
                         consts = new List<MacroConstant>();
@@ -307,7 +307,7 @@ namespace BelreNor.Code.Transoformations{
                         }
                     }
                 }
-                else if(is_variable_key(saf, out sub_values)){
+                else if(is_variable_key(glob, out sub_values)){
                     if(sub_values.Count == 0){
                         ignored_entities.AddRange(logical_code.ExternedVariables);
                         vars = new List<Variable>();
@@ -321,7 +321,7 @@ namespace BelreNor.Code.Transoformations{
                         }
                     }
                 }
-                else if(is_getter_setter_key(saf, out sub_values)){
+                else if(is_getter_setter_key(glob, out sub_values)){
                     if(sub_values.Count == 0){
                         get_list_of_functions_from_pairs(logical_code.GetterSetterPairs, ref ignored_entities);
                         pairs = new List<GetterSetterPair>();
@@ -334,7 +334,7 @@ namespace BelreNor.Code.Transoformations{
                         }
                     }
                 }
-                else if(is_returners_key(saf, out sub_values)){
+                else if(is_returners_key(glob, out sub_values)){
                     if(sub_values.Count == 0){
                         ignored_entities.AddRange(logical_code.ReturningFunctions);
                         returners = new List<ReturnerFunctionPrototype>();
@@ -348,7 +348,7 @@ namespace BelreNor.Code.Transoformations{
                         }
                     }
                 }
-                else if(is_services_key(saf, out sub_values)){
+                else if(is_services_key(glob, out sub_values)){
                     if(sub_values.Count == 0){
                         ignored_entities.AddRange(logical_code.Services);
                         services = new List<FunctionT>();
@@ -362,7 +362,7 @@ namespace BelreNor.Code.Transoformations{
                         }
                     }
                 }
-                else if(is_functions_key(saf, out sub_values)){
+                else if(is_functions_key(glob, out sub_values)){
                     if(sub_values.Count == 0){
                         ignored_entities.AddRange(logical_code.ReturningFunctions);
                         ignored_entities.AddRange(logical_code.Services);
@@ -373,23 +373,23 @@ namespace BelreNor.Code.Transoformations{
                     }
                     else{
                         foreach(var sv in sub_values){
-                            List<GetterSetterPair> fake_pairs_ignored;
-                            pairs = filter_pairs_ignore(pairs, pairs_name_list, sv, out fake_pairs_ignored);
-                            get_list_of_functions_from_pairs(fake_pairs_ignored, ref ignored_entities);
+                            List<GetterSetterPair> ignored_pairs;
+                            pairs = filter_pairs_ignore(pairs, pairs_name_list, sv, out ignored_pairs);
+                            get_list_of_functions_from_pairs(ignored_pairs, ref ignored_entities);
 
-                            List<CEntityBase> fake_returners_ignored;
-                            returners = filter_entity_ignore(returners, returners_name_list, sv, out fake_returners_ignored)
+                            List<CEntityBase> ignored_returners;
+                            returners = filter_entity_ignore(returners, returners_name_list, sv, out ignored_returners)
                                 .Cast<ReturnerFunctionPrototype>().ToList();
-                            ignored_entities.AddRange(fake_returners_ignored);
+                            ignored_entities.AddRange(ignored_returners);
 
-                            List<CEntityBase> fake_services_ignored;
-                            services = filter_entity_ignore(services, services_name_list, sv, out fake_services_ignored)
+                            List<CEntityBase> ignored_services;
+                            services = filter_entity_ignore(services, services_name_list, sv, out ignored_services)
                                 .Cast<FunctionT>().ToList();
-                            ignored_entities.AddRange(fake_services_ignored);
+                            ignored_entities.AddRange(ignored_services);
                         }
                     }
                 }
-                else if(is_typedefs_key(saf, out sub_values) && typedefs_used == false){
+                else if(is_typedefs_key(glob, out sub_values) && typedefs_used == false){
                     if(sub_values.Count == 0){
                         ignored_types.AddRange(types_name_list);
                         typedefs = new List<Typedef>();
@@ -407,31 +407,31 @@ namespace BelreNor.Code.Transoformations{
                 }
                 else{
                     List<CEntityBase> ig_consts;
-                    consts = filter_entity_ignore(consts, consts_name_list, saf, out ig_consts)
+                    consts = filter_entity_ignore(consts, consts_name_list, glob, out ig_consts)
                         .Cast<MacroConstant>().ToList();
                     ignored_entities.AddRange(ig_consts);
 
                     List<CEntityBase> ig_vars;
-                    vars = filter_entity_ignore(vars, vars_name_list, saf, out ig_vars)
+                    vars = filter_entity_ignore(vars, vars_name_list, glob, out ig_vars)
                         .Cast<Variable>().ToList();
                     ignored_entities.AddRange(ig_vars);
 
-                    List<GetterSetterPair> fake_pairs_ignored;
-                    pairs = filter_pairs_ignore(pairs, pairs_name_list, saf, out fake_pairs_ignored);
-                    get_list_of_functions_from_pairs(fake_pairs_ignored, ref ignored_entities);
+                    List<GetterSetterPair> ignored_pairs;
+                    pairs = filter_pairs_ignore(pairs, pairs_name_list, glob, out ignored_pairs);
+                    get_list_of_functions_from_pairs(ignored_pairs, ref ignored_entities);
 
-                    List<CEntityBase> fake_returners_ignored;
-                    returners = filter_entity_ignore(returners, returners_name_list, saf, out fake_returners_ignored)
+                    List<CEntityBase> ignored_returners;
+                    returners = filter_entity_ignore(returners, returners_name_list, glob, out ignored_returners)
                         .Cast<ReturnerFunctionPrototype>().ToList();
-                    ignored_entities.AddRange(fake_returners_ignored);
+                    ignored_entities.AddRange(ignored_returners);
 
-                    List<CEntityBase> fake_services_ignored;
-                    services = filter_entity_ignore(services, services_name_list, saf, out fake_services_ignored)
+                    List<CEntityBase> ignored_services;
+                    services = filter_entity_ignore(services, services_name_list, glob, out ignored_services)
                         .Cast<FunctionT>().ToList();
-                    ignored_entities.AddRange(fake_services_ignored);
+                    ignored_entities.AddRange(ignored_services);
 
                     List<CEntityBase> ignored;
-                    typedefs = filter_entity_ignore(typedefs, types_name_list, saf, out ignored)
+                    typedefs = filter_entity_ignore(typedefs, types_name_list, glob, out ignored)
                         .Cast<Typedef>().ToList();
                     ignored_types.AddRange(Helpers.CreateListofNames(ignored));
                     ignored_entities.AddRange(ignored);
