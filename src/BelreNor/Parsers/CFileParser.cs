@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.IO;
-using System.Text.RegularExpressions;
 using BelreNor.Code.Types;
 
 namespace BelreNor.Parsers

@@ -1,15 +1,5 @@
 using System.Collections.Generic;
-
 using System.Linq;
-
-
-
-
-
-
-
-
-
 
 namespace BelreNor.Transformers
 {
