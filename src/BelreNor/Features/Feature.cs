@@ -39,8 +39,7 @@ namespace BelreNor.Features
         {
             get
             {
-                string dir = Directory.Replace(RootDir, string.Empty).TrimStart(new char[] { '\\', '/' }).Replace('\\', '/').Replace("//", "/");
-                return dir;
+                return Directory.Replace(RootDir, string.Empty).TrimStart(new char[] { '\\', '/' }).Replace('\\', '/').Replace("//", "/");
             }
         }
         public Feature() { Name = MetaFile = FeatureFile = RootDir = ImportArguments = string.Empty; }

@@ -31,9 +31,9 @@ namespace BelreNor.Features
 						string[] lines = file.ReadAllLines(file_to_open);
 						foreach(string line in lines)
 						{
-							string new_line = line.Trim();
-							if(!string.IsNullOrEmpty(new_line))
-								path_list.Add(new_line);
+							string trimmed_line = line.Trim();
+							if(!string.IsNullOrEmpty(trimmed_line))
+								path_list.Add(trimmed_line);
 						}
 						break;
 					}

@@ -420,11 +420,11 @@ namespace BelreNor.Code.Types
             Regex r = new Regex(regex_input, RegexOptions.IgnoreCase | RegexOptions.Singleline);
             Match match = r.Match(type);
 
-            int will_not_parse = 0;
+            int size = 0;
             if (match.Success)
-                int.TryParse(match.Groups[0].Value, out will_not_parse);
+                int.TryParse(match.Groups[0].Value, out size);
 
-            return will_not_parse;
+            return size;
         }
 
         /// <summary>
