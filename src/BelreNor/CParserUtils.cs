@@ -127,7 +127,7 @@ namespace BelreNor.Parsers.Utils
 
                         string altered_pattern = pattern.Trim(new char[] { '_' });
                         index = name.IndexOf(altered_pattern);
-                        if (index > -1 && index + pattern.Length < name.Length)
+                        if (index > -1 && index + altered_pattern.Length < name.Length)
                         {
                             char c = name[index + altered_pattern.Length];
                             if (c == '_' || Char.IsUpper(c)) { is_interrogator = true; break; }

@@ -75,7 +75,7 @@ namespace BelreNor
 
                 //Remove path to project leaving only the relative file path.
                 if (root != string.Empty)
-                    relative_file_path = relative_file_path.Replace(root, "").Replace(@"\\", @"\");
+                    relative_file_path = relative_file_path.Substring(root.Length).Replace(@"\\", @"\");
 
                 //Remove the file extension.
                 relative_file_path = Path.GetDirectoryName(relative_file_path) + @"\" + System.IO.Path.GetFileNameWithoutExtension(relative_file_path);
@@ -114,7 +114,7 @@ namespace BelreNor
                         continue;
                     }
 
-                    if (!string.IsNullOrEmpty(extension) && System.IO.Path.GetExtension(file) != extension)
+                    if (!string.IsNullOrEmpty(extension) && System.IO.Path.GetExtension(file).ToLower() != extension)
                     {
                         continue;
                     }
@@ -124,7 +124,7 @@ namespace BelreNor
                 else
                 {
                     if (!string.IsNullOrEmpty(extension))
-                        if (System.IO.Path.GetExtension(file) != extension)
+                        if (System.IO.Path.GetExtension(file).ToLower() != extension)
                         {
                             continue;
                         }

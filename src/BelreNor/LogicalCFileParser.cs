@@ -77,6 +77,7 @@ namespace BelreNor.Parsers.Utils
             LogicalCHeader retval = new LogicalCHeader();
 
             // Strip away all possible extern "C" blocks.
+            string raw_source_code = source_code;
             retval.ContainsExternCBlocks = strip_extern_c_blocks(ref source_code);
 
             // Obtain the included header files.
@@ -117,7 +118,7 @@ namespace BelreNor.Parsers.Utils
             retval.ReturningFunctions = filter_out_service_functions(remaining_functions, retval.Services);
 
             // Set raw source code
-            retval.RawSourceCode = source_code;
+            retval.RawSourceCode = raw_source_code;
 
             return retval;
         }

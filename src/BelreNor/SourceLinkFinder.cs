@@ -67,7 +67,7 @@ namespace BelreNor
         {
             foreach (string path in paths)
             {
-                string link_name = System.IO.Path.Combine(path, file.Replace(".h", ".c"));
+                string link_name = System.IO.Path.Combine(path, System.IO.Path.ChangeExtension(file, ".c"));
                 if (_file.Exists(link_name))
                     return link_name;
             }

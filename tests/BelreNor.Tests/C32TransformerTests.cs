@@ -31,6 +31,9 @@ namespace BelreNor.Tests
                 transformer.Errors.Select(t => t.Filename + ":" + t.LineNumber + ":" + t.ColumnNumber + " " + t.Message));
             Assert.Equal(new[] { "unused variable 'x'", "Optimization level (-O2) ignored due to an invalid license" }, transformer.Warnings.Select(t => t.Message));
             Assert.Equal("declared here", Assert.Single(transformer.Messages).Message);
+
+            transformer.ParseOutput(new[] { ":::warning: indented", "  :::warning: indented" }, false, 1, true);
+            Assert.Equal("indented", Assert.Single(transformer.Warnings.Distinct()).Message);
         }
 
         [Fact]

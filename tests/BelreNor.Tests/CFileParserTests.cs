@@ -18,10 +18,13 @@ namespace BelreNor.Tests
             List<string> includes = _parser.GetIncludedFileList(source);
             Assert.Equal(new[] { "stdio.h", "mock_motor.h", "table.inc", "sub/mock_io.h" }, includes);
             Assert.Equal(new[] { "stdio.h", "mock_motor.h", "sub/mock_io.h" }, _parser.FilterHeaderFiles(includes));
+            Assert.Equal(new[] { "motor.hw.h" }, _parser.FilterHeaderFiles(new List<string> { "motor.hw.h" }));
 
             IncludedFile[] files = _parser.GetIncludedFileListWithMetadata(source);
             Assert.Equal("--returns=int;", files[1].Metadata);
             Assert.Equal("returns", Assert.Single(files[1].Options).Key);
+            Assert.Equal(files, files.Union(_parser.GetIncludedFileListWithMetadata(source)));
+            Assert.Equal("a.h", Assert.Single(_parser.GetIncludedFileListWithMetadata("#include \"a.h\" /* never closed\nint x;\n")).Name);
 
             IncludedFile[] raw;
             IncludedFile[] mocks = _parser.FindFilesFromIncludedFileList(files, "mock_", out raw);
@@ -55,11 +58,15 @@ namespace BelreNor.Tests
             Assert.Equal(new[] { "ptr", "buf", "a", "b" }, variables.Select(v => v.Name));
             Assert.Equal("const int*", variables[0].TypeWithQualifiersAndPointers);
             Assert.Equal(16, variables[1].ArrayLength);
+            Assert.Equal(new[] { "int", "x" }, Helpers.GetWords("const int x;", 1));
+            Assert.Equal(new[] { "int", "x;" }, Helpers.GetWordsBySpace("const int x;", 1));
 
             string blanked;
             List<Typedef> typedefs = _parser.ParseTypedefs("typedef struct {\n int a;\n} point_t;\ntypedef int id_t;\nint x;\n", out blanked);
             Assert.Equal(new[] { "point_t", "id_t" }, typedefs.Select(t => t.Name));
             Assert.True(typedefs[0].IsComplex);
+            Assert.True(new CEnum().IsComplex);
+            Assert.Empty(new FunctionPrototype().ParamTypes);
             Assert.DoesNotContain("typedef", blanked);
             Assert.EndsWith(";\nint x;\n", blanked);
             Assert.Equal("id_t", Assert.Single(_parser.ParseTypedefs("typedef int id_t;", out blanked)).Name);
@@ -94,11 +101,14 @@ namespace BelreNor.Tests
             string unwrapped = _parser.RemoveAllExternCBlocks("#ifdef __cplusplus\nextern \"C\" {\n#endif\nvoid f(void);\n#ifdef __cplusplus\n}\n#endif\n", out count);
             Assert.Equal(2, count);
             Assert.Equal("void f(void);", unwrapped.Trim());
+            _parser.RemoveAllExternCBlocks(string.Concat(Enumerable.Repeat("#ifdef __cplusplus\nextern \"C\" {\n#endif\nvoid f(void);\n#ifdef __cplusplus\n}\n#endif\n", 2)), out count);
+            Assert.Equal(4, count);
 
             Assert.Equal("      \n  \nint x; // #not\n", _parser.BlankAllPreProcessorStatements("#if A\\\n 1\nint x; // #not\n"));
 
             List<MacroConstant> constants = _parser.ParseMacroConstants("int y;\n#define LIMIT 10\nint z;\n");
             Assert.Equal("int y;\n" + new string(' ', 16) + "\nint z;\n", _parser.BlankEntitiesFromSourceCode(constants, "int y;\n#define LIMIT 10\nint z;\n"));
+            Assert.Equal(new string(' ', 14) + "-(x)\n", _parser.BlankEntitiesFromSourceCode(_parser.ParseMacroFunctionPrototypes("#define NEG(x)-(x)\n"), "#define NEG(x)-(x)\n"));
         }
     }
 }

@@ -56,6 +56,7 @@ namespace BelreNor.Tests
                 Assert.Equal(new[] { "app", "lib/net" }, found.Select(f => f.Name));
                 Assert.Equal(folder.Root + "/app/app_meta.c", found[0].MetaFile);
                 Assert.Equal("lib/net/", found[1].RelativeDirectory);
+                Assert.Equal(found, found.Union(finder.FindByFolderConvention(new[] { folder.Root }, "*_meta.c", "feature", ignored)));
                 Assert.Equal(folder.Root + "/util/u.feature", finder.FindByFolderConvention(new[] { folder.Root }, "*_meta.c", "feature").Single(f => f.Name == "util").FeatureFile);
             }
         }
@@ -71,6 +72,7 @@ namespace BelreNor.Tests
             Assert.Equal(new[] { "core", "net" }, app.Dependencies.Select(d => d.Name));
             Assert.Equal(new[] { "core" }, app.Dependencies[1].Dependencies.Select(d => d.Name));
             Assert.Equal(new[] { "C", "C", "N", "A" }, app.MetaScriptsResolved.Select(s => s.Content[0]));
+            Assert.Equal(3, app.MetaScriptsResolved.Distinct().Count());
 
             Features.FeatureMetaScript merged = Assert.Single(new Features.FeatureMetaScriptParser(new MetaScriptParser()).MergeCommonTasks(app.MetaScriptsResolved));
             Assert.Equal(new[] { "C", "", "C", "", "N", "", "A", "" }, merged.Content);
@@ -109,6 +111,7 @@ namespace BelreNor.Tests
             List<FeatureMetaScript> scripts = parser.ParseMetaScripts("int a;\n!=->build\n  make all\n<-=!\n!=->test\nrun\n<-=!\n!=->BUILD\nlink\n<-=!\n");
             Assert.Equal(new[] { "build", "test", "BUILD" }, scripts.Select(s => s.TargetName));
             Assert.Equal(new[] { "make all", "" }, scripts[0].Content);
+            Assert.Single(new HashSet<FeatureMetaScript> { scripts[0], parser.ParseMetaScripts("!=->build\nmake all\n<-=!")[0] });
 
             List<FeatureMetaScript> merged = parser.MergeCommonTasks(scripts);
             Assert.Equal(new[] { "test", "build" }, merged.Select(s => s.TargetName));

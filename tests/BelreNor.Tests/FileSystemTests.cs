@@ -38,8 +38,9 @@ namespace BelreNor.Tests
                 Assert.Throws<ArgumentException>(() => globber.ResolvePaths(new[] { "*/*/*" }, r));
                 Assert.True(globber.ContainsGlob("-tests") && globber.ContainsGlob("lib/*") && !globber.ContainsGlob("tests"));
 
-                string[] files = { r + "/a/x.c", r + "/a/y.h", r + "/b/x.c" };
-                Assert.Equal(new[] { r + "/a/x.c", r + "/b/x.c" }, new FileGlobber().ResolveFiles(files, "*.c", r));
+                string[] files = { r + "/a/x.c", r + "/a/y.h", r + "/b/x.C" };
+                Assert.Equal(new[] { r + "/a/x.c", r + "/b/x.C" }, new FileGlobber().ResolveFiles(files, "*.c", r));
+                Assert.Equal(new[] { "lib/io/lib_io.c" }, new FileGlobber().ResolveFiles(new[] { "lib/io/lib_io.c" }, "lib_io", "lib"));
                 Assert.Equal(new[] { "Speed", "Speedy" }, new FileGlobber().ResolveFiles(new[] { "Speed", "Speedy", "Motor_Speed" }, "speed*", string.Empty, false));
                 Assert.Equal(new[] { "Speed" }, new FileGlobber().ResolveFiles(new[] { "Speed", "Speedy" }, "speed", string.Empty, false));
                 Assert.Equal(new[] { "motor_io.c" }, new FileGlobber().ResolveFiles(new[] { "motor_io.c", "motor_io.h" }, "mo*io.c", string.Empty));
@@ -77,12 +78,13 @@ namespace BelreNor.Tests
             using (TempFolder folder = new TempFolder())
             {
                 string motor_c = folder.Write("src/motor.c", "");
+                string motor_hw_c = folder.Write("src/motor.hw.c", "");
                 SourceLinkFinder finder = new SourceLinkFinder(new FileWrap(), new CFileParser(new OptionParser()));
 
                 List<string> not_found;
-                List<string> links = finder.FindLinks("#include \"motor.h\"\n#include <stdio.h>\n#include \"table.inc\"\n", new List<string> { folder.Root, folder.Root + "/src" }, out not_found);
+                List<string> links = finder.FindLinks("#include \"motor.h\"\n#include \"motor.hw.h\"\n#include <stdio.h>\n#include \"table.inc\"\n", new List<string> { folder.Root, folder.Root + "/src" }, out not_found);
 
-                Assert.Equal(new[] { motor_c }, links);
+                Assert.Equal(new[] { motor_c, motor_hw_c }, links);
                 Assert.Equal(new[] { "stdio.h" }, not_found);
                 Assert.Equal(new[] { "<ItemGroup>", "  <Compile Include=\"/a/b.c\" />", "</ItemGroup>" }, SourceLinkFormatter.FormatToMSBuildProperties(new[] { "//a//b.c" }, "Compile"));
                 Assert.Throws<ArgumentException>(() => SourceLinkFormatter.FormatToMSBuildProperties(links.ToArray(), " "));
@@ -131,6 +133,15 @@ namespace BelreNor.Tests
                 Assert.Contains("      <TestsRootPath>$(ProjectFileRoot)tests</TestsRootPath>", lines);
                 Assert.Contains("      <Frequency>8</Frequency>", lines);
                 Assert.DoesNotContain("  <PossibleToolPaths>", lines);
+
+                ProjectInfo same = new ProjectInfo { Name = "Motor", Platforms = new[] { "PIC32" }, Variants = new[] { "Debug" } };
+                same.Targets = new[] { new TargetInfo { Name = "Sim", TestsRootPath = "tests", CPU = "32MX", CPUMake = "Microchip", Frequency = 8 } };
+                Assert.Single(new HashSet<ProjectInfo> { info, same });
+                Assert.Single(new HashSet<TargetInfo> { info.Targets[0], same.Targets[0] });
+                same.Platforms = new[] { "PIC24" };
+                same.Targets[0].Variant = "Release";
+                Assert.NotEqual(info, same);
+                Assert.NotEqual(info.Targets[0], same.Targets[0]);
 
                 info.Targets[0].CPUMake = "";
                 Assert.Throws<ArgumentException>(() => creator.CreateProjectFile(folder.Root + "/motor.proj", info));

@@ -49,6 +49,19 @@ namespace BelreNor.Tests
             Assert.Equal(new[] { "Speed_get", "Speed_set" }, names(h.GetterSetterFunctions));
             Assert.Equal(new[] { "Motor_Start", "Motor_SetMode" }, names(h.Services));
             Assert.Equal(new[] { "Motor_Temperature" }, names(h.ReturningFunctions));
+
+            LogicalCHeader again = create_parser().ParseHeaderFileContents(Header);
+            Assert.Equal(h.AllFunctions, h.AllFunctions.Union(again.AllFunctions));
+            Assert.Equal(h.ExternedVariables, h.ExternedVariables.Union(again.ExternedVariables));
+            Assert.Equal(h.DeclaredTypes, h.DeclaredTypes.Union(again.DeclaredTypes));
+            Assert.Equal(h.DeclaredConstants, h.DeclaredConstants.Union(again.DeclaredConstants));
+            Assert.Equal(h.Services[1].Parameters, h.Services[1].Parameters.Union(again.Services[1].Parameters));
+            Assert.Single(new HashSet<GetterMeta> { pair.Getter, again.GetterSetterPairs[0].Getter });
+
+            string wrapped = "#ifdef __cplusplus\nextern \"C\" {\n#endif\nvoid Stop(void);\n#ifdef __cplusplus\n}\n#endif\n";
+            LogicalCHeader unwrapped = create_parser().ParseHeaderFileContents(wrapped);
+            Assert.True(unwrapped.ContainsExternCBlocks);
+            Assert.Equal(wrapped, unwrapped.RawSourceCode);
         }
 
         [Fact]
@@ -71,6 +84,9 @@ namespace BelreNor.Tests
             CParserUtils utils = new CParserUtils();
             Assert.Equal("Speed", Assert.Single(utils.FindGetterSetterPairs(new List<Function> { new FunctionPrototype("int", "SpeedGet"), new FunctionPrototype("void", "SpeedSet", new[] { new FunctionParameter("int", "value") }) })).Name);
             Assert.True(Variable.IsTypeKnown("Fraction"));
+            List<Function> interrogators = new List<Function> { new FunctionPrototype("void", "hasA") };
+            utils.DetectInterrogators(interrogators);
+            Assert.Equal("bool", interrogators[0].ReturnFullType);
 
             List<Function> functions = new List<Function>
             {
@@ -96,6 +112,10 @@ namespace BelreNor.Tests
             Assert.Empty(h.ExternedVariables);
             Assert.Empty(h.Services);
             Assert.Equal(new[] { "Motor_Temperature", "Speed_get", "Speed_set" }, names(h.AllFunctions));
+
+            const string types = "typedef int a_t;\ntypedef int b_t;\n";
+            Assert.Equal(new[] { "a_t", "b_t" }, names(new LogicalCFilter().ApplyIgnoreFilter(create_parser().ParseHeaderFileContents(types), new[] { ".typedefs:a_t", ".typedefs:b_t" })));
+            Assert.Equal(new[] { "a_t", "b_t" }, names(new LogicalCFilter().ApplyIgnoreFilter(create_parser().ParseHeaderFileContents(types), new[] { ".typedefs" })));
         }
 
         [Fact]
@@ -103,7 +123,7 @@ namespace BelreNor.Tests
         {
             LogicalCHeader h = create_parser().ParseHeaderFileContents(Header);
 
-            new LogicalCFilter().ApplyOnlyFilter(h, new[] { ".services:Motor_St*", "speed_set" });
+            new LogicalCFilter().ApplyOnlyFilter(h, new[] { ".services:Motor_St*", "speed_set", "*_Start" });
 
             Assert.Equal(new[] { "Motor_Start" }, names(h.Services));
             Assert.Equal("Speed", Assert.Single(h.GetterSetterPairs).Name);
@@ -133,11 +153,13 @@ namespace BelreNor.Tests
             ReturnerFunctionPrototype.CodeRenderer = renderer;
             FunctionPrototype read = c_parser.ParseFunctionPrototypes("extern char *Buffer_Read(int count);")[0];
             ReturnerFunctionPrototype returner = new ReturnerFunctionPrototype(read);
+            Assert.True(returner.IsExterned && new FunctionPrototype((Function)read).IsExterned);
 
             Assert.Equal("extern char*    Buffer_Read                    (int count)", renderer.CreateFunctionDeclaration(read, true));
             Assert.Equal("char*           Buffer_Read                    (int count) { return Buffer_Read_var; }", returner.CreateDeclaration());
             Assert.Equal("void            Buffer_Read_Returns            (char* value) { Buffer_Read_var = value; }", returner.CreateReturnsFunctionDeclaration());
             Assert.Equal("int             total", renderer.CreateVariableDeclaration(new Variable("int", "total")));
+            Assert.Equal("int total;", new Variable("int", "total").GenerateInstantiationCode(0));
 
             ReturnerFunctionPrototype.CodeRenderer = null;
             ReturnerFunctionDeclaration.CodeRenderer = renderer;

@@ -70,6 +70,7 @@ namespace BelreNor.Tests
             }, TestCaseExpectation.FromStringArray(new[] { "t1:FAIL:msg", "t2:pass", "t3:timeout", "broken" }));
             Assert.Null(TestCaseExpectation.FromString("broken"));
             Assert.Equal("t4:FAIL:at a:b", TestCaseExpectation.FromString("t4:fail:at a:b").ToString());
+            Assert.Single(new HashSet<TestCaseExpectation> { TestCaseExpectation.FromString("t5:pass"), TestCaseExpectation.FromString("t5:pass") });
         }
 
         [Fact]
@@ -82,10 +83,12 @@ namespace BelreNor.Tests
             Assert.True(options[1].IsFlag);
             Assert.Equal("--path=a=b;", options[2].KeyValuePair);
             Assert.Throws<ParserException>(() => parser.ParseOptions("--key= "));
+            Assert.Single(new HashSet<Option>(parser.ParseOptions("--key=1 --KEY=1")));
 
             AllOptions all = parser.ParseAllOptions(new[] { "run --Key=a;b", "--flag" });
             string[] values;
             Assert.Equal("run", all.Arg0);
+            Assert.Single(new HashSet<AllOptions> { all, parser.ParseAllOptions(new[] { "run --Key=a;b", "--flag" }) });
             Assert.True(all.TryGetValues("Key", out values));
             Assert.Equal(new[] { "a", "b" }, values);
             Assert.Equal("Key", all.FindOption("key").Key);

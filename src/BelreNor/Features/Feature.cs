@@ -70,7 +70,7 @@ namespace BelreNor.Features
             return Name == other.Name && MetaFile == other.MetaFile && FeatureFile == other.FeatureFile;
         }
 
-        public override int GetHashCode() { return base.GetHashCode(); }
+        public override int GetHashCode() { return HashCode.Combine(Name, MetaFile, FeatureFile); }
 
         public override string ToString()
         {

@@ -37,6 +37,8 @@ namespace BelreNor.Features
        		}
         }
 
+        public override int GetHashCode() { return HashCode.Combine(TargetName, Content.Length); }
+
         public override string ToString()
         {
         	string lines = string.Empty;

@@ -28,6 +28,8 @@ namespace BelreNor
 			}
 		}
 
+		public override int GetHashCode() { return HashCode.Combine( TargetName, Content.Length ); }
+
 		public override string ToString()
 		{
 			string buffer = string.Empty;

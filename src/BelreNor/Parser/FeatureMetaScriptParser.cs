@@ -28,7 +28,7 @@ namespace BelreNor
 
 			foreach ( string metascript in found_groups )
 			{
-				string[] lines = metascript.Split( Environment.NewLine.ToCharArray() );
+				string[] lines = metascript.Split( new string[] { Environment.NewLine }, StringSplitOptions.None );
 
 				if ( lines.Length == 0 )
 					continue;

@@ -67,7 +67,7 @@ namespace BelreNor.Parsers
 
             if(file.Contains(".h"))
             {
-                int start_index = file.IndexOf(".h");
+                int start_index = file.LastIndexOf(".h");
 
                 if(file.Length - 2 == start_index)
                     return true;
@@ -509,7 +509,7 @@ namespace BelreNor.Parsers
                         int preserved_comment_line_end = source_code.IndexOf(Environment.NewLine, source_index);
 
                         if(preserved_comment_line_end_index < 0)
-                            preserved_comment_line_end_index = source_code.Length;
+                            preserved_comment_line_end_index = source_code.Length - 2;
 
                         if(preserved_comment_line_end < 0)
                             preserved_comment_line_end = preserved_comment_line_end_index + 1;
@@ -655,9 +655,8 @@ namespace BelreNor.Parsers
 
                 if(found_start_token)
                 {
-                    // remove just the "extern 'C'" token with the following regex pattern
-                    result = Regex.Replace(result, extern_c_block_start_regex, "",
-                        RegexOptions.IgnoreCase | RegexOptions.Compiled);
+                    // remove just the "extern 'C'" token that the regex pattern found
+                    result = result.Remove(match.Index, match.Length);
                     ++block_count;
                 }
 
@@ -668,8 +667,8 @@ namespace BelreNor.Parsers
 
                 if(found_closing_token)
                 {
-                    // remove just the closing token with the following regex pattern
-                    result = Regex.Replace(result, extern_c_block_end_regex, "", RegexOptions.Compiled);
+                    // remove just the closing token that the regex pattern found
+                    result = result.Remove(match.Index, match.Length);
                     ++block_count;
                 }
 
@@ -954,8 +953,10 @@ namespace BelreNor.Parsers
                 // create a new object for this entity
                 var fp = new FunctionPrototype(user_comment, func_name, param_list.ToArray());
 
-                // update its raw source code properties
+                // update its raw source code properties, less the newline put in front of the source code
                 populate_source_indices(fp, match);
+                fp.SourceCodeIndex += 1 - Environment.NewLine.Length;
+                fp.SourceCodeEndIndex -= Environment.NewLine.Length;
 
                 // add it to our result list because this is a valid function
                 found_func_prototypes.Add(fp);

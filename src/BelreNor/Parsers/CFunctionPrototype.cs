@@ -122,7 +122,7 @@ namespace BelreNor.Parsers
 		/*******************************************************/
 		public FunctionPrototype( FunctionPrototype prototype )
 			: base( prototype.ReturnFullType, prototype.Name, prototype.Parameters )
-			{ IsExterned = false; }
+			{ IsExterned = prototype.IsExterned; }
 
 		/// 
 		/*******************************************************/

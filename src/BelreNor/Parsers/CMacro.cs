@@ -90,7 +90,7 @@ namespace BelreNor.Parsers
 		public MacroConstant( string name, string value, string[] value_lines, string raw_definition )
 			: this( name, value )
 			{
-				ValueLines = value_lines;
+				ValueLines = value_lines == null ? new string[]{} : value_lines;
 				RawBody = raw_definition; // still using as raw bodies for lines
 			} // MacroConstant
 	

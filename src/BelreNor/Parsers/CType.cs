@@ -32,7 +32,7 @@ namespace BelreNor.Parsers
 
 	public class CComplexType : CType
 	{
-		public CComplexType() {  }
+		public CComplexType() { IsComplex = true; }
 	}
 
 	public class CEnum : CComplexType

@@ -76,6 +76,9 @@ namespace BelreNor.Parsers
 			return RawDeclaration == other.RawDeclaration && Name == other.Name;
 		}
 
+		public override int GetHashCode()
+			{ return HashCode.Combine( Name, RawDeclaration ); }
+
 		/// 
 		/*******************************************************/
 		///	<summary>

@@ -468,7 +468,7 @@ namespace BelreNor.Parsers
 				return false;
 
 			// We're comparing an integer to another integer
-			return true;
+			return ourSize >= otherSize;
 
 		} // type_comparable_to
 

@@ -133,7 +133,7 @@ namespace BelreNor.Parsers
 		///	Creates an empty function signature.
 		///	</summary>
 		/*******************************************************/
-		public Function() { }
+		public Function() { Parameters = new FunctionParameter[ 0 ]; }
 
 		/// 
 		/*******************************************************/

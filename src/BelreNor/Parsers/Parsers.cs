@@ -165,7 +165,7 @@ namespace BelreNor.Parsers
             return true;
         }
 
-        public override int GetHashCode() { return base.GetHashCode(); }
+        public override int GetHashCode() { return HashCode.Combine(Arg0, Options.Length); }
     }
 
     public class Option
@@ -265,7 +265,7 @@ namespace BelreNor.Parsers
             return Key.ToLower() == other.Key.ToLower() && ValueCompounded.ToLower() == other.ValueCompounded.ToLower();
         }
 
-        public override int GetHashCode() { return base.GetHashCode(); }
+        public override int GetHashCode() { return HashCode.Combine(Key.ToLower(), ValueCompounded.ToLower()); }
 
         public override string ToString()
         {

@@ -97,7 +97,7 @@ namespace BelreNor.Transformers
                 || trimLine.StartsWith(@":0:0:"))
             {
                 //These things are termed as basic outputs, and are prefaced e.g. :::.
-                trimLine = line.Substring(3);
+                trimLine = trimLine.Substring(3);
 
                 //This screws up with the second colon being the '0' for col.
                 if (trimLine.StartsWith("0"))

@@ -66,7 +66,7 @@ namespace BelreNor.Transformers
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(this.LineNumber, this.ColumnNumber, this.Type);
         }
     }
 }

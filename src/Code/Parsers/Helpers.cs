@@ -41,6 +41,8 @@ namespace BelreNor.Parsers
                 words.Add (aMatch.Groups [0].Value);
             }
 
+			if (skip_index > 0) words.RemoveRange (0, skip_index);
+
             return words;
         }
 
@@ -71,7 +73,7 @@ namespace BelreNor.Parsers
 			var words = new List<string>();
             words.AddRange (line.Split(whitespace_chars,StringSplitOptions.RemoveEmptyEntries));
             
-			if (skip_index > 1) words.RemoveRange (0, skip_index);
+			if (skip_index > 0) words.RemoveRange (0, skip_index);
 
             return words;
 		}

@@ -38,7 +38,7 @@ namespace BelreNor.Parsers
 		
 		public override int GetHashCode ()
 		{
-			return base.GetHashCode ();
+			return HashCode.Combine (Name, ExpectedResult, ExpectedMessage);
 		}
        
         public override string ToString ()

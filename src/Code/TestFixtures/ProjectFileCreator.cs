@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SystemInterface.IO;
 
 namespace BelreNor.TestFixtures
@@ -141,7 +142,8 @@ namespace BelreNor.TestFixtures
             if (other == null)
                 return false;
             
-            else if (this.Name == other.Name && this.Variants.Length == other.Variants.Length)
+            else if (this.Name == other.Name && this.Variants.Length == other.Variants.Length
+                && this.Platforms.SequenceEqual(other.Platforms) && this.Targets.SequenceEqual(other.Targets))
             {
                  for (int i = 0; i < this.Variants.Length; ++i)
                 {
@@ -156,6 +158,8 @@ namespace BelreNor.TestFixtures
 			
 			else return false;
         }
+
+        public override int GetHashCode() { return HashCode.Combine(Name, Variants.Length); }
     }
 
 	public class TargetInfo
@@ -178,6 +182,8 @@ namespace BelreNor.TestFixtures
 				return false;
 
 			else if (this.Name == other.Name 
+			         && this.Variant == other.Variant 
+			         && this.Platform == other.Platform 
 			         && this.CPU == other.CPU 
 			         && this.CPUMake == other.CPUMake 
 			         && this.TestsRootPath == other.TestsRootPath 
@@ -187,5 +193,7 @@ namespace BelreNor.TestFixtures
 				return true;
 		    else return false;
 		}
+
+		public override int GetHashCode() { return HashCode.Combine(Name, CPU); }
 	}
 }

@@ -184,12 +184,12 @@ namespace BelreNor.Code.Transoformations{
             get_a_list_of_missing_entities(logical_code.DeclaredTypes, typedefs, ref ret_ents);
             get_a_list_of_missing_pair_entities(logical_code.GetterSetterPairs, pairs, ref ret_ents);
             
-            logical_code.DeclaredConstants = consts;
-            logical_code.ExternedVariables = vars;
-            logical_code.GetterSetterPairs = pairs;
-            logical_code.Services = services;
-            logical_code.ReturningFunctions = returners;
-            logical_code.DeclaredTypes = typedefs;
+            logical_code.DeclaredConstants = consts.Distinct().ToList();
+            logical_code.ExternedVariables = vars.Distinct().ToList();
+            logical_code.GetterSetterPairs = pairs.Distinct().ToList();
+            logical_code.Services = services.Distinct().ToList();
+            logical_code.ReturningFunctions = returners.Distinct().ToList();
+            logical_code.DeclaredTypes = typedefs.Distinct().ToList();
             update_all_funcs_references(logical_code);
             return ret_ents;
         }
@@ -289,7 +289,6 @@ namespace BelreNor.Code.Transoformations{
             var returners_name_list = Helpers.CreateListofNames(logical_code.ReturningFunctions).ToArray();
             var ignored_types = new List<string>();
             var ignored_entities = new List<CEntityBase>();
-            bool typedefs_used = false;
             foreach(var str in globs){
                 var glob = str.ToLower();
                 List<string> sub_values;
@@ -389,9 +388,10 @@ namespace BelreNor.Code.Transoformations{
                         }
                     }
                 }
-                else if(is_typedefs_key(glob, out sub_values) && typedefs_used == false){
+                else if(is_typedefs_key(glob, out sub_values)){
                     if(sub_values.Count == 0){
                         ignored_types.AddRange(types_name_list);
+                        ignored_entities.AddRange(typedefs);
                         typedefs = new List<Typedef>();
                     }
                     else{
@@ -403,7 +403,6 @@ namespace BelreNor.Code.Transoformations{
                             ignored_entities.AddRange(ignored);
                         }
                     }
-                    typedefs_used = true;
                 }
                 else{
                     List<CEntityBase> ig_consts;

@@ -5,6 +5,13 @@ namespace BelreNor.Code.Types
     /// </summary>
     public class CComplexType : CType
     {
+        /// <summary>
+        /// Class constructor.
+        /// </summary>
+        public CComplexType()
+        {
+            this.IsComplex = true;
+        }
     }
 
     /// <summary>

@@ -81,6 +81,7 @@ namespace BelreNor.Code.Types
         /// </summary>
         public Function()
         {
+            this.Parameters = new FunctionParameter[ 0 ];
         }
 
         /// <summary>
@@ -136,7 +137,7 @@ namespace BelreNor.Code.Types
         /// </summary>
         /// <param name="signature">An instance of a function signature to copy from.</param>
         public Function(Function signature)
-            : this(signature.ReturnFullType, signature.Name, signature.Parameters)
+            : this(signature.ReturnFullType, signature.Name, signature.IsExterned, signature.Parameters)
         {
             this.SourceCodeIndex    = signature.SourceCodeIndex;
             this.SourceCodeEndIndex = signature.SourceCodeEndIndex;
@@ -231,7 +232,7 @@ namespace BelreNor.Code.Types
         /// <returns></returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(this.ReturnFullType, this.Name);
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace BelreNor.Code.Types
         /// <returns></returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(this.Name, this.Type);
         }
 
         /// <summary>

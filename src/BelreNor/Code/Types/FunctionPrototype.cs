@@ -80,7 +80,7 @@ namespace BelreNor.Code.Types
         /// </summary>
         /// <param name="prototype">An instance of a function prototype to copy from.</param>
         public FunctionPrototype(FunctionPrototype prototype)
-            : base(prototype.ReturnFullType, prototype.Name, prototype.Parameters)
+            : base(prototype.ReturnFullType, prototype.Name, prototype.IsExterned, prototype.Parameters)
         {
         }
 

@@ -72,7 +72,7 @@ namespace BelreNor.Code.Types
         /// <returns></returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(this.Name, this.RawLine);
         }
     }
 }

@@ -53,7 +53,7 @@ namespace BelreNor.Code.Types
         /// <returns></returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(this.Name, this.ShortName);
         }
 
         public IPropertiesMeta Match(Function function)

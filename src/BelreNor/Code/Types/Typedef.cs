@@ -65,6 +65,15 @@ namespace BelreNor.Code.Types
         }
 
         /// <summary>
+        /// Returns a hash code that agrees with Equals.
+        /// </summary>
+        /// <returns></returns>
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(this.Name, this.RawDeclaration);
+        }
+
+        /// <summary>
         /// Creates a textual representation of the object.
         /// </summary>
         /// <returns></returns>

@@ -536,7 +536,7 @@ namespace BelreNor.Code.Types
         public string GenerateInstantiationCode(int padding)
         {
             if (padding == 0)
-                return this.GenerateInitializationCode();
+                return this.GenerateInstantiationCode();
 
             string def_for = "{0, -" + padding.ToString() + "}";
             string qual    = this.create_qualifier_chain();
@@ -579,7 +579,7 @@ namespace BelreNor.Code.Types
         /// <returns></returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(this.Name, this.Type);
         }
 
         /// <summary>

@@ -85,7 +85,7 @@ namespace BelreNor.Parsers.Utils
 		/// <returns></returns>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return HashCode.Combine(Name, ShortName);
 		}
 
 		public IPropertiesMeta Match(FunctionPrototype function)
